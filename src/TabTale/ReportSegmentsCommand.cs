@@ -48,7 +48,7 @@ namespace TabTale
 		{
 			logger.Log(Tag, "Execute");
 			// Serializes the whole list as one JSON array and sends it in a single custom report.
-			string customJson = JsonMapper.ToJson(segmentReport, false);
+			string customJson = JsonMapper.ToJson(segmentReport);
 			analyticsService.CustomReport("analytics/segmentReport", customJson);
 		}
 	}

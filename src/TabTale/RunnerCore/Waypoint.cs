@@ -25,7 +25,7 @@ namespace TabTale.RunnerCore
         }
         [Range(0.0f, 0.5f)] public float Width; // Spawn collider covers this Width to each direction
 
-        public Lane lane;
+        public TabTale.RunnerCore.HollywoodRush.Lane lane;
 
         public AnimationCurve forwardPath = new AnimationCurve();
         public AnimationCurve leftTurnPath = new AnimationCurve();

@@ -596,7 +596,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		{
 			if (res.purchaseIAPResult != null) 
 			{
-				if (res.purchaseIAPResult.result == ProcessOrderResponse.Results.SUCCESS) 
+				if (res.purchaseIAPResult.result == BillingResult.Status.Success) 
 				{
 					ScreenUnlock ();
                     GameRuntime.Runtime.BuyRevive (true);

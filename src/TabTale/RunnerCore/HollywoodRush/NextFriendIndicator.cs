@@ -36,15 +36,12 @@ namespace TabTale.RunnerCore.HollywoodRush
     protected override void Start()
     {
       base.Start();
-      // Start and OnRegister both call the initializer, so it can run twice. Every run appends
-      // entries again and adds the handlers once more.
       OnGameInitialized();
     }
 
     protected override void OnRegister()
     {
       base.OnRegister();
-      OnGameInitialized();
     }
 
     #endregion
