@@ -1,4 +1,4 @@
-// Stand-in for an ad network's rewarded videos and interstitials: an ad is ready and each one completes at once.
+// Stand-in for an ad network's rewarded videos and interstitials: an ad is ready and each one completes on the next frame.
 using System;
 using UnityEngine;
 
@@ -33,14 +33,17 @@ namespace TabTale
 
 		public void ShowRewardedAd(Action<bool> done)
 		{
-			Debug.Log("Ads: rewarded video " + (adReady ? "watched" : "not available"));
-			done(adReady);
+			// As a real ad plays, the result comes after the call returns: callers add their listeners after asking.
+			bool watched = adReady;
+			Debug.Log("Ads: rewarded video " + (watched ? "watched" : "not available"));
+			Engine.NextFrame(() => done(watched));
 		}
 
 		public void ShowInterstitial(string location, Action<LocationResult> done)
 		{
+			LocationResult result = new LocationResult { location = location, success = adReady };
 			Debug.Log("Ads: interstitial at " + location + (adReady ? " shown" : " not available"));
-			done(new LocationResult { location = location, success = adReady });
+			Engine.NextFrame(() => done(result));
 		}
 	}
 }

@@ -14,12 +14,29 @@ namespace UnityEngine
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		// Exceptions thrown by scripts: logged and kept, and the frame goes on, as in Unity.
 		public static readonly List<Exception> exceptions = new List<Exception>();
+		static List<Action> nextFrame = new List<Action>();
+
+		// Not Unity: work a service finishes later (an ad that plays), run at the start of the next frame.
+		public static void NextFrame(Action action) => nextFrame.Add(action);
 
 		// One frame: time, input, pending Starts, triggers, Updates, coroutines, LateUpdates.
 		public static void Step(float deltaTime)
 		{
 			Time.Begin(deltaTime);
 			Input.Begin();
+			Action[] due = nextFrame.ToArray();
+			nextFrame.Clear();
+			foreach (Action a in due)
+			{
+				try
+				{
+					a();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
 			foreach (Behaviour b in Live())
 			{
 				if (b.live && !b.started)
@@ -59,6 +76,7 @@ namespace UnityEngine
 				g.destroyed = true;
 			objects.Clear();
 			routines.Clear();
+			nextFrame.Clear();
 			exceptions.Clear();
 			Physics.touching.Clear();
 			Time.Reset();
