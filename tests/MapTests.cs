@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using DarkTonic.MasterAudio;
 using LitJson;
 using strange.extensions.context.impl;
@@ -196,14 +195,12 @@ namespace Tests
 			Assert.True(Game.Find<LevelNumberScipt>("Level2").isUnlocked);
 		}
 
-		// Job 6: review mode grants the listed currencies, characters and upgrades once (ReviewCheck has no caller: invoked directly).
+		// Job 6: review mode grants the listed currencies, characters and upgrades once, when the map opens.
 		[Fact]
 		public void ReviewMode()
 		{
 			Game game = Map(g => Context.firstContext.injectionBinder.Bind(new GeneralParameterConfigModel(JsonMapper.ToObject("{\"isReview\":true}"))));
-			MethodInfo check = typeof(MapGuiControl).GetMethod("ReviewCheck", BindingFlags.Instance | BindingFlags.NonPublic);
-			check.Invoke(Gui, null);
-			check.Invoke(Gui, null);
+			game.Run("click MapGuiControl onButtonCharacterSelectionTap", "frames 1", "click CharacterSelection onButtonBackTap", "frames 1");
 			InventoryStateModel inventory = game.Get<InventoryStateModel>();
 			Assert.Equal(999, Amount(game, Currency.Type.HARD));
 			Assert.Equal(200000, Amount(game, Currency.Type.SOFT));

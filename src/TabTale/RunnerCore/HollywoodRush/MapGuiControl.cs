@@ -182,6 +182,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		// Use this for initialization
 		protected override void Start () {
 			base.Start ();
+			ReviewCheck ();
 			
 			// Android layout is forced on every platform; restore only runs on Android, through
 			// CheckRestorePurchases.
