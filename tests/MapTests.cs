@@ -368,7 +368,7 @@ namespace Tests
 			Game game = Map();
 			int[] stage = new int[3];
 			float[] last = new float[3];
-			for (int frame = 0; frame < 600; frame++)
+			for (int frame = 0; frame < 700; frame++)
 			{
 				game.Run("frames 1");
 				for (int i = 0; i < 3; i++)

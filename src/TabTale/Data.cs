@@ -109,7 +109,6 @@ namespace TabTale
 
 	public class MysteryBoxData
 	{
-		public string boxId;
 		public List<GameElementData> rewards = new List<GameElementData>();
 	}
 

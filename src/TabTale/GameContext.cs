@@ -56,7 +56,6 @@ namespace TabTale
 			injectionBinder.Bind<IBillingService>(billing);
 			AdsService ads = Bind(new AdsService());
 			injectionBinder.Bind<IRewardedAds>(ads);
-			injectionBinder.Bind<IInterstitials>(ads);
 			SocialService social = Bind(new SocialService());
 			injectionBinder.Bind<ISocialNetworkService>(social);
 			injectionBinder.Bind<ISocialService>(social);
@@ -127,7 +126,7 @@ namespace TabTale
 					Debug.LogWarning("GameContext: no mystery box to open");
 					return;
 				}
-				MysteryBoxData data = new MysteryBoxData { boxId = box.id };
+				MysteryBoxData data = new MysteryBoxData();
 				foreach (GameElementData reward in box.rewards)
 				{
 					Grant(reward, currency, inventory, progress);

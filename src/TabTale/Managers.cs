@@ -231,7 +231,6 @@ namespace TabTale
 	public class UnlockScreen : MonoBehaviour
 	{
 		public static bool screenActive;
-		public string characterId;
 
 		public static UnlockScreen Create()
 		{
@@ -243,7 +242,6 @@ namespace TabTale
 
 		public void UnlockCharacter(string id)
 		{
-			characterId = id;
 			Debug.Log("UnlockScreen: " + id + " unlocked");
 		}
 

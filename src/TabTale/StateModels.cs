@@ -282,11 +282,6 @@ namespace TabTale
 		{
 			music = !music;
 		}
-
-		public void SetShowingAds(bool show)
-		{
-			ads = show;
-		}
 	}
 
 	public class SocialStateModel

@@ -7,15 +7,15 @@ namespace DarkTonic.MasterAudio
 	public class MasterAudio
 	{
 		public static readonly HashSet<string> mutedBuses = new HashSet<string>();
-		public static bool playlistMuted, playlistsPaused, everythingPaused;
-		public static string currentPlaylist, currentClip, lastSound;
+		public static bool playlistMuted, everythingPaused;
+		public static string currentPlaylist, currentClip;
 
 		// Not Master Audio: clears the recorded state (between runs of a host or test).
 		public static void Reset()
 		{
 			mutedBuses.Clear();
-			playlistMuted = playlistsPaused = everythingPaused = false;
-			currentPlaylist = currentClip = lastSound = null;
+			playlistMuted = everythingPaused = false;
+			currentPlaylist = currentClip = null;
 		}
 
 		private static void Log(string call)
@@ -49,46 +49,44 @@ namespace DarkTonic.MasterAudio
 
 		public static void PlaySound(string sound)
 		{
-			lastSound = sound;
 			Log("PlaySound " + sound);
 		}
 
 		// Pauses playlists and sounds until a playlist is resumed or started.
 		public static void PauseEverything()
 		{
-			everythingPaused = playlistsPaused = true;
+			everythingPaused = true;
 			Log("PauseEverything");
 		}
 
 		public static void PauseAllPlaylists()
 		{
-			playlistsPaused = true;
 			Log("PauseAllPlaylists");
 		}
 
 		public static void ResumeAllPlaylists()
 		{
-			everythingPaused = playlistsPaused = false;
+			everythingPaused = false;
 			Log("ResumeAllPlaylists");
 		}
 
 		public static void ResumePlaylist()
 		{
-			everythingPaused = playlistsPaused = false;
+			everythingPaused = false;
 			Log("ResumePlaylist");
 		}
 
 		public static void StartPlaylist(string playlist)
 		{
 			currentPlaylist = playlist;
-			everythingPaused = playlistsPaused = false;
+			everythingPaused = false;
 			Log("StartPlaylist " + playlist);
 		}
 
 		public static void TriggerPlaylistClip(string clip)
 		{
 			currentClip = clip;
-			everythingPaused = playlistsPaused = false;
+			everythingPaused = false;
 			Log("TriggerPlaylistClip " + clip);
 		}
 	}

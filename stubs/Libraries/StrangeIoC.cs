@@ -63,7 +63,6 @@ namespace strange.extensions.signal.impl
 	public class Signal : BaseSignal
 	{
 		public void AddListener(Action a) { Add(a, false); }
-		public void AddOnce(Action a) { Add(a, true); }
 		public void RemoveListener(Action a) { Remove(a); }
 		public void Dispatch() { Send(new object[0], d => ((Action)d)()); }
 	}
@@ -89,7 +88,6 @@ namespace strange.extensions.signal.impl
 		}
 
 		public void AddListener(Action<T, U> a) { Add(a, false); }
-		public void AddOnce(Action<T, U> a) { Add(a, true); }
 		public void RemoveListener(Action<T, U> a) { Remove(a); }
 		public void Dispatch(T t, U u) { Send(new object[] { t, u }, d => ((Action<T, U>)d)(t, u)); }
 	}
@@ -100,9 +98,6 @@ namespace strange.extensions.injector.impl
 	public class InjectionBinder
 	{
 		private readonly Dictionary<Type, object> values = new Dictionary<Type, object>();
-		private readonly Dictionary<Type, Type> singletons = new Dictionary<Type, Type>();
-		// One instance per implementation type, shared by every type bound to it.
-		private readonly Dictionary<Type, object> created = new Dictionary<Type, object>();
 
 		public InjectionBinder()
 		{
@@ -112,18 +107,6 @@ namespace strange.extensions.injector.impl
 		public void Bind<T>(T value)
 		{
 			values[typeof(T)] = value;
-			singletons.Remove(typeof(T));
-		}
-
-		public void BindSingleton<T>() where T : new()
-		{
-			BindSingleton<T, T>();
-		}
-
-		public void BindSingleton<T, TImpl>() where TImpl : T, new()
-		{
-			values.Remove(typeof(T));
-			singletons[typeof(T)] = typeof(TImpl);
 		}
 
 		public T GetInstance<T>()
@@ -138,19 +121,7 @@ namespace strange.extensions.injector.impl
 			{
 				return value;
 			}
-			Type impl;
-			if (!singletons.TryGetValue(type, out impl))
-			{
-				throw new InvalidOperationException("InjectionBinder: nothing bound to " + type.FullName);
-			}
-			if (!created.TryGetValue(impl, out value))
-			{
-				value = Activator.CreateInstance(impl);
-				created[impl] = value;
-				Inject(value);
-			}
-			values[type] = value;
-			return value;
+			throw new InvalidOperationException("InjectionBinder: nothing bound to " + type.FullName);
 		}
 
 		public void Inject(object target)

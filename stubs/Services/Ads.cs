@@ -6,22 +6,14 @@ namespace TabTale
 {
 	public class LocationResult
 	{
-		public string location;
-		public bool success;
 	}
 
 	public interface IRewardedAds
 	{
 		bool IsAdReady();
-		void ShowRewardedAd(Action<bool> done);
 	}
 
-	public interface IInterstitials
-	{
-		void ShowInterstitial(string location, Action<LocationResult> done);
-	}
-
-	public class AdsService : IRewardedAds, IInterstitials
+	public class AdsService : IRewardedAds
 	{
 		// Not the ad network's: a host may set it false (no fill).
 		public bool adReady = true;
@@ -41,7 +33,7 @@ namespace TabTale
 
 		public void ShowInterstitial(string location, Action<LocationResult> done)
 		{
-			LocationResult result = new LocationResult { location = location, success = adReady };
+			LocationResult result = new LocationResult();
 			Debug.Log("Ads: interstitial at " + location + (adReady ? " shown" : " not available"));
 			Engine.NextFrame(() => done(result));
 		}

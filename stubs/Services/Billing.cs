@@ -11,8 +11,7 @@ namespace TabTale
 		public enum Status
 		{
 			Success,
-			Failed,
-			Cancelled
+			Failed
 		}
 	}
 

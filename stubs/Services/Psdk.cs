@@ -51,12 +51,5 @@ namespace TabTale.Plugins.PSDK
 	public class PsdkEventSystem
 	{
 		public event Action onPsdkReady;
-
-		// Not the plugin's: raises onPsdkReady (what the plugin does once it has set up).
-		public void NotifyPsdkReady()
-		{
-			Debug.Log("PSDK: ready");
-			onPsdkReady?.Invoke();
-		}
 	}
 }

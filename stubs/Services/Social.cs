@@ -30,13 +30,11 @@ namespace TabTale
 	{
 		public class Data
 		{
-			public string playerId;
 			public string playerPictureUrl;
 			public List<SocialFriend> friends;
 		}
 
 		public bool loggedIn = true;
-		public string playerId;
 		public string playerPictureUrl;
 		public List<SocialFriend> friends = new List<SocialFriend>();
 
@@ -49,7 +47,6 @@ namespace TabTale
 				return;
 			}
 			Data data = JsonMapper.ToObject<Data>(File.ReadAllText(path));
-			playerId = data.playerId;
 			playerPictureUrl = data.playerPictureUrl;
 			friends = data.friends ?? friends;
 		}

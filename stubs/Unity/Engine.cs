@@ -19,7 +19,7 @@ namespace UnityEngine
 		// Not Unity: work a service finishes later (an ad that plays), run at the start of the next frame.
 		public static void NextFrame(Action action) => nextFrame.Add(action);
 
-		// One frame: time, input, pending Starts, triggers, Updates, coroutines, LateUpdates.
+		// One frame: time, input, pending Starts, triggers, Updates, coroutines.
 		public static void Step(float deltaTime)
 		{
 			Time.Begin(deltaTime);
@@ -60,9 +60,6 @@ namespace UnityEngine
 					Advance(c);
 			}
 			routines.RemoveAll(c => c.done);
-			foreach (Behaviour b in Live())
-				if (b.live && b.started)
-					Send(b, "LateUpdate");
 		}
 
 		// Destroys every object (DontDestroyOnLoad ones too) and resets time, input, prefs and quit.
@@ -251,7 +248,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1;
-		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static int frameCount { get; private set; }
 		internal static void Begin(float dt)
@@ -259,12 +255,11 @@ namespace UnityEngine
 			frameCount++;
 			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
-			time += deltaTime;
 			unscaledTime += dt;
 		}
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
+			deltaTime = unscaledDeltaTime = unscaledTime = 0;
 			timeScale = 1;
 			frameCount = 0;
 		}
@@ -272,8 +267,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
+		Escape = 27
 	}
 
 	// The host sets the mouse and key presses; they take effect at the next Engine.Step.
@@ -293,7 +287,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && held && !wasHeld;
 		public static bool GetMouseButtonUp(int button) => button == 0 && !held && wasHeld;
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-		public static bool GetKey(KeyCode key) => down.Contains(key);
 		internal static void Begin()
 		{
 			wasHeld = held;
@@ -318,16 +311,14 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+		WindowsPlayer = 2, Android = 11
 	}
 
 	public static class Application
 	{
 		public static bool quitRequested;
 		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
-		public static string version = "1.0";
 		public static bool isEditor => false;
-		public static bool isPlaying => true;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
 		public static void Quit()
@@ -342,28 +333,17 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> prefs = new Dictionary<string, object>();
 		public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => prefs[key] = value;
-		public static void SetFloat(string key, float value) => prefs[key] = value;
-		public static void SetString(string key, string value) => prefs[key] = value;
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => prefs.Remove(key);
 		public static void DeleteAll() => prefs.Clear();
-		public static void Save()
-		{
-			// Nothing to flush: prefs live in memory.
-		}
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Console.WriteLine(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception e)
 		{
 			Engine.exceptions.Add(e);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -15,38 +14,33 @@ namespace UnityEngine
 		HashSet<string> triggers = new HashSet<string>();
 		Dictionary<string, object> values = new Dictionary<string, object>();
 		public void Play(string stateName) => currentState = stateName;
-		public void Play(string stateName, int layer) => Play(stateName);
 		public void SetTrigger(string name) => triggers.Add(name);
 		public void ResetTrigger(string name) => triggers.Remove(name);
-		public void SetBool(string name, bool value) => values[name] = value;
 		public bool GetBool(string name) => triggers.Contains(name) || values.TryGetValue(name, out object v) && v is bool b && b;
 		public void SetFloat(string name, float value) => values[name] = value;
 		public float GetFloat(string name) => values.TryGetValue(name, out object v) && v is float f ? f : 0;
-		public void SetInteger(string name, int value) => values[name] = value;
-		public int GetInteger(string name) => values.TryGetValue(name, out object v) && v is int i ? i : 0;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			string tag = null;
 			if (currentState != null)
 				stateTags.TryGetValue(currentState, out tag);
-			return new AnimatorStateInfo(currentState, tag);
+			return new AnimatorStateInfo(tag);
 		}
 	}
 
 	public struct AnimatorStateInfo
 	{
-		string name, tag;
-		internal AnimatorStateInfo(string name, string tag)
+		string tag;
+		internal AnimatorStateInfo(string tag)
 		{
-			this.name = name; this.tag = tag;
+			this.tag = tag;
 		}
 		public bool IsTag(string t) => tag != null && tag == t;
-		public bool IsName(string n) => name != null && name == n;
 	}
 
 	public enum FilterMode
 	{
-		Point, Bilinear, Trilinear
+		Point, Bilinear
 	}
 
 	public class Texture : Object
@@ -67,27 +61,18 @@ namespace UnityEngine
 	// Blank placeholder art may be made with new Sprite().
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture?.name ?? "" };
 	}
 
 	public class Material : Object
 	{
-		public Color color { get; set; } = Color.white;
 		public Material()
 		{
-		}
-		public Material(Material source)
-		{
-			name = source.name; color = source.color;
 		}
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
 		public Material material { get; set; }
 	}
 
@@ -100,34 +85,25 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission { get; set; } = true;
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 	}
 
 	// No network: a file:// URL loads the file (a PNG's size from its header); anything else fails
 	// and, as in Unity, then has the 8x8 error texture. Done at once.
-	public class WWW : IDisposable
+	public class WWW
 	{
-		public string url { get; }
-		public string error { get; }
 		public byte[] bytes { get; private set; }
 		public Texture2D texture { get; }
 		public bool isDone { get; }
 		public WWW(string url)
 		{
-			this.url = url;
 			texture = new Texture2D(8, 8);
 			try
 			{
 				if (url != null && url.StartsWith("file://"))
 					bytes = File.ReadAllBytes(url.Substring(7));
-				else
-					error = "Cannot resolve destination host";
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				error = e.Message;
 			}
 			byte[] b = bytes;
 			if (b != null && b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
@@ -138,35 +114,30 @@ namespace UnityEngine
 			}
 			isDone = true;
 		}
-		public string text => bytes == null ? "" : Encoding.UTF8.GetString(bytes);
-		public void Dispose() => bytes = null;
 	}
 
-	// Gizmos draw only in the editor; here the lines are just counted.
+	// Gizmos draw only in the editor; here they draw nothing.
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static int linesDrawn;
-		public static void DrawLine(Vector3 from, Vector3 to) => linesDrawn++;
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
 		public HeaderAttribute(string header)
 		{
-			this.header = header;
 		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
 		public RangeAttribute(float min, float max)
 		{
-			this.min = min; this.max = max;
 		}
 	}
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 		// A destroyed object compares equal to null, as in Unity.
 		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !Dead(o);
 		public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name + " (" + GetType().Name + ")";
@@ -38,7 +37,6 @@ namespace UnityEngine
 			else
 				o.destroyed = true;
 		}
-		public static void DestroyImmediate(Object o) => Destroy(o);
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
@@ -129,7 +127,6 @@ namespace UnityEngine
 			comps.Add(transform = new Transform { gameObject = this });
 			Engine.objects.Add(this);
 		}
-		public GameObject gameObject => this;
 		public bool activeSelf => self;
 		public bool activeInHierarchy => self && !destroyed && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
 		public bool CompareTag(string t) => tag == t;
@@ -196,15 +193,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject?.transform;
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-		public bool CompareTag(string t) => gameObject.CompareTag(t);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 	}
 
 	public class Behaviour : Component
@@ -224,7 +213,6 @@ namespace UnityEngine
 					Engine.SetLive(this, value);
 			}
 		}
-		public bool isActiveAndEnabled => live;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -240,12 +228,6 @@ namespace UnityEngine
 			}
 			return Engine.Run(this, routine);
 		}
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Engine.routines)
-				if (c.owner == this)
-					c.done = true;
-		}
 	}
 
 	public sealed class Coroutine
@@ -257,7 +239,7 @@ namespace UnityEngine
 		internal bool done;
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform _parent;
 		internal List<Transform> children = new List<Transform>();
@@ -273,7 +255,6 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 		public Transform Find(string n) => children.Find(c => c.name == n);
-		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
@@ -305,7 +286,6 @@ namespace UnityEngine
 			return Div(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
 		static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, _parent))

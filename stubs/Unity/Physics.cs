@@ -33,9 +33,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform => collider?.transform;
 	}
 
 	public static class Physics
@@ -49,17 +46,8 @@ namespace UnityEngine
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Colliders())
 				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
-					hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+					hits.Add(new RaycastHit { collider = c });
 			return hits.ToArray();
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			hit = default;
-			foreach (RaycastHit h in RaycastAll(ray, maxDistance, layerMask))
-				if (hit.collider == null || h.distance < hit.distance)
-					hit = h;
-			return hit.collider != null;
 		}
 
 		static List<Collider> Colliders()
@@ -73,7 +61,7 @@ namespace UnityEngine
 			return l;
 		}
 
-		// Sends OnTriggerEnter / OnTriggerExit to both objects when a pair with a trigger starts / stops overlapping.
+		// Sends OnTriggerEnter to both objects when a pair with a trigger starts overlapping.
 		internal static void CheckTriggers()
 		{
 			List<Collider> cs = Colliders();
@@ -89,12 +77,6 @@ namespace UnityEngine
 				{
 					Tell(a, "OnTriggerEnter", b);
 					Tell(b, "OnTriggerEnter", a);
-				}
-			foreach ((Collider a, Collider b) in before)
-				if (!now.Contains((a, b)) && cs.Contains(a) && cs.Contains(b))
-				{
-					Tell(a, "OnTriggerExit", b);
-					Tell(b, "OnTriggerExit", a);
 				}
 		}
 
@@ -112,9 +94,6 @@ namespace UnityEngine
 	{
 		static Dictionary<string, int> names = new Dictionary<string, int> { ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5 };
 		static int next = 8;
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		// Unknown names get a new layer from 8 up on first use.
 		public static int NameToLayer(string layerName)
 		{
@@ -141,7 +120,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 5;
-		public bool orthographic { get; set; } = true;
 		// The first active, enabled camera tagged MainCamera.
 		public static Camera main
 		{

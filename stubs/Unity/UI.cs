@@ -20,7 +20,6 @@ namespace UnityEngine.UI
 	// No events: the host calls the method a scene would wire to the button.
 	public class Button : MonoBehaviour
 	{
-		public bool interactable { get; set; } = true;
 	}
 }
 
@@ -47,8 +46,5 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData
 	{
-		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 	}
 }

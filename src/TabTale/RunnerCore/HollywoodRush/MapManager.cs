@@ -158,13 +158,5 @@ namespace TabTale.RunnerCore.HollywoodRush
 				panel.SetActive(true);
 			}
 		}
-
-		public static void CloseCreditsPanel()
-		{
-			if (panel != null)
-			{
-				panel.SetActive(false);
-			}
-		}
 	}
 }
