@@ -28,12 +28,15 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Creates the game context, registers the scene loader and loads the first scene.
+		/// Creates the game context, registers the scene loader and loads the first scene;
+		/// beforeScene may prepare the player's state in between.
 		/// </summary>
-		public static void Start(string scene)
+		public static void Start(string scene, Action beforeScene = null)
 		{
 			Engine.Reset();
+			DarkTonic.MasterAudio.MasterAudio.Reset();
 			new TabTale.GameContext();
+			beforeScene?.Invoke();
 			SceneManager.sceneLoader = Scenes.Build;
 			SceneManager.LoadScene(scene);
 			Frames(1);

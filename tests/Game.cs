@@ -20,13 +20,7 @@ namespace Tests
 		public Game(string scene, Action<Game> beforeScene = null)
 		{
 			Console.SetOut(output);
-			Engine.Reset();
-			DarkTonic.MasterAudio.MasterAudio.Reset();
-			new TabTale.GameContext();
-			beforeScene?.Invoke(this);
-			UnityEngine.SceneManagement.SceneManager.sceneLoader = Example.Scenes.Build;
-			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-			Example.Program.Frames(1);
+			Example.Program.Start(scene, () => beforeScene?.Invoke(this));
 		}
 
 		public T Get<T>()

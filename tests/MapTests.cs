@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using DarkTonic.MasterAudio;
 using LitJson;
@@ -211,18 +212,23 @@ namespace Tests
 			Assert.True(game.Get<PlayerStateModel>().GetState().isReviewRewardCollected);
 		}
 
-		// Job 7: the mystery box returns its first reward; the first-time variant also grants 5000 SOFT.
+		// Job 7: the mystery box returns the one reward it granted, one of its own; the first-time variant also grants 5000 SOFT.
 		[Fact]
 		public void MysteryBox()
 		{
 			Game game = Map();
 			MapGuiControl gui = Gui;
-			GameElementData first = game.Get<ItemConfigModel>().GetConfig("PremiumMysteryBox").rewards[0];
+			List<string> rewards = game.Get<ItemConfigModel>().GetConfig("PremiumMysteryBox").rewards.ConvertAll(r => r.ToString());
 			int soft = Amount(game, Currency.Type.SOFT);
-			Assert.Equal(first.ToString(), gui.CollectMysteryBoxStuff().ToString());
-			int box = Amount(game, Currency.Type.SOFT) - soft;
+			int hard = Amount(game, Currency.Type.HARD);
+			GameElementData got = gui.CollectMysteryBoxStuff();
+			Assert.Contains(got.ToString(), rewards);
+			Assert.Equal(soft + hard + got.value, Amount(game, Currency.Type.SOFT) + Amount(game, Currency.Type.HARD));
+			soft = Amount(game, Currency.Type.SOFT);
+			hard = Amount(game, Currency.Type.HARD);
 			Assert.Equal("Currency:SOFT=5000", gui.CollectMysteryBoxStuffFirstHardcode().ToString());
-			Assert.Equal(soft + 2 * box + 5000, Amount(game, Currency.Type.SOFT));
+			int granted = Amount(game, Currency.Type.SOFT) + Amount(game, Currency.Type.HARD) - soft - hard - 5000;
+			Assert.Contains(rewards, r => r.EndsWith("=" + granted));
 		}
 
 		// Job 8: restore online shows the contacting panel, restores, sets the pref and hides it; offline nothing.

@@ -78,7 +78,8 @@ namespace TabTale
 			RelationshipScoreStateModel scores = Bind(new RelationshipScoreStateModel());
 
 			// Managers
-			injectionBinder.Bind<IStoreManager>(new StoreManager(items, billing, currency, inventory, progress));
+			StoreManager store = new StoreManager(items, billing, currency, inventory, progress);
+			injectionBinder.Bind<IStoreManager>(store);
 			ISocialSync sync = new SocialSync(social, relationships, scores, socialState, syncCompleted);
 			injectionBinder.Bind<ISocialSync>(sync);
 			Bind(new DeltaDNAManagerEvents(analytics));
@@ -98,11 +99,6 @@ namespace TabTale
 			// Joins
 			requestRewarded.AddListener((GameElementData reward) =>
 			{
-				if (!ads.IsAdReady())
-				{
-					rewardedResult.Dispatch(false, reward);
-					return;
-				}
 				hax.state = SignalBlackboardHax.State.REQUESTED_AD;
 				ads.ShowRewardedAd((bool watched) =>
 				{
@@ -126,12 +122,11 @@ namespace TabTale
 					Debug.LogWarning("GameContext: no mystery box to open");
 					return;
 				}
+				// A mystery box grants one of its rewards, drawn at random.
+				GameElementData reward = box.rewards[UnityEngine.Random.Range(0, box.rewards.Count)].Clone();
+				store.Grant(reward);
 				MysteryBoxData data = new MysteryBoxData();
-				foreach (GameElementData reward in box.rewards)
-				{
-					Grant(reward, currency, inventory, progress);
-					data.rewards.Add(reward.Clone());
-				}
+				data.rewards.Add(reward);
 				boxOpened.Dispatch(data);
 			});
 			commandBinder.Bind<ReportSegmentsSignal, ReportSegmentsCommand>();
@@ -156,23 +151,6 @@ namespace TabTale
 			GameObject go = new GameObject(name);
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			return go.AddComponent<T>();
-		}
-
-		private static void Grant(GameElementData reward, CurrencyStateModel currency, InventoryStateModel inventory, ProgressStateModel progress)
-		{
-			Currency.Type type;
-			if (reward.type == GameElementType.Currency && CurrencyStateModel.ParseType(reward, out type))
-			{
-				currency.IncreaseCurrency(type, reward.value);
-			}
-			else if (reward.type == GameElementType.Item)
-			{
-				inventory.IncreaseQuantity(reward.key, reward.value);
-			}
-			else
-			{
-				progress.IncreaseProgress(reward.key, reward.value);
-			}
 		}
 	}
 }

@@ -399,19 +399,12 @@ namespace TabTale
 		}
 
 		/// <summary>
-		/// Refreshes the scores of every level up to the given one (and any other level the friends
-		/// have scores for).
+		/// Refreshes the friends and every level score they have (level: the player's best).
 		/// </summary>
 		public void RefreshRelationsScores(string level)
 		{
 			List<RelationshipStateData> friends = new List<RelationshipStateData>();
 			Dictionary<string, List<ScoreData>> byLevel = new Dictionary<string, List<ScoreData>>();
-			int upTo;
-			int.TryParse(level, out upTo);
-			for (int i = 1; i <= upTo; i++)
-			{
-				byLevel[i.ToString()] = new List<ScoreData>();
-			}
 			if (social.IsLoggedIn && social.friends != null)
 			{
 				foreach (SocialFriend f in social.friends)
@@ -438,7 +431,7 @@ namespace TabTale
 				scores.SetScores(l.Key, l.Value);
 			}
 			socialState.SetProfileImage(social.IsLoggedIn ? social.playerPictureUrl : null);
-			Debug.Log("SocialSync: " + friends.Count + " friends, scores up to level " + level);
+			Debug.Log("SocialSync: " + friends.Count + " friends, best level " + level);
 			completed.Dispatch();
 		}
 	}

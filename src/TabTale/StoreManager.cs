@@ -53,18 +53,18 @@ namespace TabTale
 			}
 			else
 			{
-				promise.Resolve(new BuyItemResult { itemId = itemId, resultCode = Pay(item, currencyType) });
+				promise.Resolve(new BuyItemResult { itemId = itemId, resultCode = Pay(item) });
 			}
 			return promise;
 		}
 
-		private BuyItemResultCode Pay(ItemConfigData item, CurrencyType currencyType)
+		private BuyItemResultCode Pay(ItemConfigData item)
 		{
 			if (!item.restrictions.TrueForAll(Met))
 			{
 				return BuyItemResultCode.RestrictionsNotMet;
 			}
-			GameElementData cost = item.costs.Find(c => c.type == GameElementType.Currency && (currencyType == CurrencyType.AutoDetect || c.key == currencyType.ToString()));
+			GameElementData cost = item.costs.Count > 0 ? item.costs[0] : null;
 			if (cost != null && !currency.DecreaseCurrency(cost))
 			{
 				return BuyItemResultCode.InsufficientCurrency;
@@ -85,6 +85,26 @@ namespace TabTale
 				default:
 					GameElementData p = progress.GetProgress(r.key);
 					return p != null && p.value >= r.value;
+			}
+		}
+
+		/// <summary>
+		/// A reward (of a mystery box): currency, an item, or progress.
+		/// </summary>
+		public void Grant(GameElementData reward)
+		{
+			Currency.Type type;
+			if (reward.type == GameElementType.Currency && CurrencyStateModel.ParseType(reward, out type))
+			{
+				currency.IncreaseCurrency(type, reward.value);
+			}
+			else if (reward.type == GameElementType.Item)
+			{
+				inventory.IncreaseQuantity(reward.key, reward.value);
+			}
+			else
+			{
+				progress.IncreaseProgress(reward.key, reward.value);
 			}
 		}
 

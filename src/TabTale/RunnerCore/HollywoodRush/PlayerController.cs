@@ -79,18 +79,28 @@ namespace TabTale.RunnerCore.HollywoodRush
 
 		public Mover<MovingObstacle> obstacleMover = new Mover<MovingObstacle>();
 
+		private MovingBouncer[] _bouncers;
+
 		private void Awake()
 		{
 			instance = this;
 			obstacleMover.Subscribe();
 		}
 
+		private void Start()
+		{
+			_bouncers = FindObjectsOfType<MovingBouncer>();
+		}
+
 		private void Update()
 		{
 			obstacleMover.Move();
-			foreach (MovingBouncer bouncer in FindObjectsOfType<MovingBouncer>())
+			foreach (MovingBouncer bouncer in _bouncers)
 			{
-				bouncer.updater();
+				if (bouncer.gameObject.activeInHierarchy)
+				{
+					bouncer.updater();
+				}
 			}
 		}
 
