@@ -231,26 +231,22 @@ namespace Tests
 			Assert.Contains(rewards, r => r.EndsWith("=" + granted));
 		}
 
-		// Job 8: restore online shows the contacting panel, restores, sets the pref and hides it; offline nothing.
+		// Job 8: the map's open restores once, online and signed in, behind the contacting panel; offline nothing.
 		[Fact]
 		public void RestorePurchases()
 		{
-			Game game = Map();
-			MapGuiControl gui = Gui;
-			NetworkCheck network = game.Get<NetworkCheck>();
-			network.SetConnected(false);
-			game.Run("click MapGuiControl OnButtonRestorePurchase");
+			Game game = Map(g => g.Get<NetworkCheck>().SetConnected(false));
 			Assert.DoesNotContain("RestorePurchases", game.Log);
 			Assert.False(PlayerPrefs.HasKey("PurchasesRestored"));
 
-			network.SetConnected(true);
 			bool shown = false;
-			game.Get<IBillingService>().purchasesRestoredSignal.AddListener(done => shown = gui.contactingStorePanel.gameObject.activeSelf);
-			game.Run("click MapGuiControl OnButtonRestorePurchase");
+			game = Map(g => g.Get<IBillingService>().purchasesRestoredSignal.AddListener(done => shown = Gui.contactingStorePanel.gameObject.activeSelf));
 			Assert.True(shown);
-			Assert.Contains("Billing: RestorePurchases", game.Log);
 			Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored", 0));
-			Assert.False(gui.contactingStorePanel.gameObject.activeSelf);
+			Assert.False(Gui.contactingStorePanel.gameObject.activeSelf);
+			game.Run("click MapGuiControl onButtonCharacterSelectionTap", "frames 1", "click CharacterSelection onButtonBackTap", "frames 1");
+			Assert.NotNull(GameObject.Find("MapGuiControl"));
+			Assert.Equal(2, game.Log.Split("Billing: RestorePurchases").Length);
 		}
 
 		// Job 9: credits scroll after 1 s, pause while dragged, stop at the top; URLs, privacy, friends, cheat; Me -> CharacterSelection.

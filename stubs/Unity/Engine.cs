@@ -311,13 +311,13 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		WindowsPlayer = 2, Android = 11
+		Android = 11
 	}
 
 	public static class Application
 	{
 		public static bool quitRequested;
-		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
+		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static bool isEditor => false;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);

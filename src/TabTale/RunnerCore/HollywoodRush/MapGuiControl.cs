@@ -686,6 +686,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 	
 	public void AutoRestorePurchase(){
 			if(networkCheck.HasInternetConnection () && PlayerPrefs.GetInt("PurchasesRestored",0)==0 && socialService.IsAuthenticated){	
+				OnButtonRestorePurchase ();
 		}
 	}
 		
