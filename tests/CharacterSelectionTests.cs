@@ -84,17 +84,6 @@ namespace Tests
 			return log;
 		}
 
-		// A calling script's join of the touch kit's drags to the slider, the drag speed as delta.
-		private static SlotSlider Wire()
-		{
-			SlotSlider s = Game.Find<SlotSlider>("CharacterSlider");
-			TTouchKit k = TTouchKit.instance;
-			k.DragGestureStartEvent += s.OnSlideStart;
-			k.DragGestureEvent += (c, p) => s.OnSlideActive(c, p, Mathf.Abs(c.x - p.x));
-			k.DragGestureEndEvent += s.OnSlideEnd;
-			return s;
-		}
-
 		// A drag of n 30 px steps (to the left when negative) after the given still frames.
 		private static void Slide(int n, int still)
 		{
@@ -138,18 +127,19 @@ namespace Tests
 			Assert.Contains("CharName \"???\"\n  ButtonUnlock\n    Price \"30000\"", Tap(g, 2));
 		}
 
-		// Job 16: a tap slides the slider to that character; the centre trigger makes it current; drags count outside the shop.
+		// Job 16: a tap or a drag slides the slider; the centre trigger makes the character current; neither while the shop is open.
 		[Fact]
 		public void Browse()
 		{
 			Game g = Open();
-			FieldInfo drag = typeof(CharacterSelection).GetField("startedDrag", BindingFlags.NonPublic | BindingFlags.Instance);
-			g.Run("click CharacterSelection onButtonOpenShopCoins", "tap 712 360", "frames 30");
+			g.Run("click CharacterSelection onButtonOpenShopCoins", "tap 712 360", "drag 640 360 424 360", "frames 30");
 			Assert.Equal("BennyHipster", Sel.currentCharacter.itemConfigID);
-			Assert.False((bool)drag.GetValue(Sel));
 			TTShop.instance.Close();
-			string p = Tap(g, 4);
-			Assert.True((bool)drag.GetValue(Sel));
+			Tap(g, 2);
+			Assert.Equal("CheerGirl", Sel.currentCharacter.itemConfigID);
+			g.Run("drag 640 360 724 360", "frames 30");
+			Assert.Equal("CasCasualkovich", Sel.currentCharacter.itemConfigID);
+			string p = g.Run("drag 640 360 424 360", "frames 30").Print();
 			Assert.Equal("HanSolo", Sel.currentCharacter.itemConfigID);
 			Assert.Equal(0f, Char("HanSolo").transform.position.x, 3);
 			Assert.Contains("CharName \"Han Solo\"\n  ButtonUnlock\n    Price \"50\"\n    PriceIcon [icon_oscar]\nCharacterPreview\n  HanSoloPreview\nCharacterSlider", p);
@@ -262,7 +252,7 @@ namespace Tests
 		public void Slider()
 		{
 			Game g = Open();
-			SlotSlider s = Wire();
+			SlotSlider s = Game.Find<SlotSlider>("CharacterSlider");
 			Slide(-3, 12);
 			Assert.InRange(SliderX, -1.5f, -1.3f);
 			g.Run("frames 20");
@@ -284,12 +274,12 @@ namespace Tests
 			Assert.Equal(1f, s.slots[2].localScale.x, 3);
 		}
 
-		// Rule: slot snapping rounds, flicks one further in the drag direction, and the far end springs back.
+		// Rule: slot snapping rounds, flicks one further in the drag direction, the far end springs back, a fast release eases on.
 		[Fact]
 		public void SliderSnapAndEnds()
 		{
 			Game g = Open();
-			SlotSlider s = Wire();
+			SlotSlider s = Game.Find<SlotSlider>("CharacterSlider");
 			s.SlideToNode(s.slots[4], 0f);
 			Slide(2, 0);
 			g.Run("frames 20");
@@ -303,6 +293,14 @@ namespace Tests
 			g.Run("frames 15");
 			Assert.Equal(-9f, SliderX);
 			Assert.Equal("SurferDood", Sel.currentCharacter.itemConfigID);
+			// A fast release eases on to the slot that its speed predicts.
+			Touch(640f, 360f, 710f, 360f);
+			Assert.True(s.slideEnded);
+			g.Run("frames 5");
+			Assert.InRange(SliderX, -7f, -1f);
+			g.Run("frames 90");
+			Assert.Equal(0f, SliderX, 2);
+			Assert.Equal("BennyHipster", Sel.currentCharacter.itemConfigID);
 		}
 
 		// Job 21: tap, swipe with direction, drag start/move/end and long press from mouse input.

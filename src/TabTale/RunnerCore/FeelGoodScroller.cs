@@ -48,6 +48,13 @@ namespace TabTale.RunnerCore
 			if (Mathf.Abs(_offset - _targetOffset) < 0.001f)
 			{
 				_offset = _targetOffset;
+				// At rest the offset moves onto the slider, whose position alone then tells the
+				// centred node (as SlotSlider's drag snapping and end checks read it).
+				if (slider != null)
+				{
+					slider.localPosition += Vector3.right * _offset;
+					_offset = _targetOffset = 0f;
+				}
 			}
 			Apply();
 		}

@@ -50,6 +50,11 @@ namespace TabTale.RunnerCore
         {
             UpdateSliderSlotSize();
 
+            if (slideEnded)
+            {
+                EaseSlideOut();
+            }
+
             Slide();
 
         }

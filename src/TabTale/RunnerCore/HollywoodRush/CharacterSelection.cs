@@ -341,6 +341,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 				if (array[i].collider.gameObject.CompareTag("SelectionRegion"))
 				{
 					startedDrag = true;
+					characterSlider.OnSlideStart(currentPos);
 					break;
 				}
 			}
@@ -350,6 +351,10 @@ namespace TabTale.RunnerCore.HollywoodRush
 		{
 			if (!TTShop.screenActive)
 			{
+				if (startedDrag)
+				{
+					characterSlider.OnSlideActive(currentPos, prevPos, Mathf.Abs(currentPos.x - prevPos.x));
+				}
 			}
 		}
 
@@ -357,6 +362,11 @@ namespace TabTale.RunnerCore.HollywoodRush
 		{
 			if (!TTShop.screenActive)
 			{
+				if (startedDrag)
+				{
+					characterSlider.OnSlideEnd(currentPos, prevPos, duration);
+					startedDrag = false;
+				}
 			}
 		}
 
