@@ -253,6 +253,11 @@ namespace Example
 			// The moving ones' triggers sit where they were placed once Initialize pushes them ahead.
 			moving.transform.Find("Trigger").localPosition = new Vector3(0f, 1f, -(moving.speedMultiplier * moving.triggerDistance + 0.5f));
 			bouncer.transform.Find("Trigger").localPosition = new Vector3(0f, 1f, -(bouncer.speedMultiplier * bouncer.triggerDistance + 0.5f));
+			// A coin in the moving obstacle's path, knocked up as the obstacle runs into it.
+			Pickup coin = Add<Pickup>("Coin", track.transform);
+			coin.gameObject.layer = Pickup.Layer;
+			coin.transform.localPosition = new Vector3(0f, 0f, 20f);
+			coin.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 
 			GameObject root = Root("LevelUI");
 			LevelUI ui = root.AddComponent<LevelUI>();

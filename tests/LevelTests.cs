@@ -54,12 +54,6 @@ namespace Tests
 			Core.softCurrencyCollected(new Currency(), n);
 		}
 
-		private static void Die()
-		{
-			Ev.playerDeath(Player);
-			Ui.SetState(LevelUI.State.REVIVE1);
-		}
-
 		private static float Z(Component c)
 		{
 			return c.transform.position.z;
@@ -220,7 +214,7 @@ namespace Tests
 			Assert.Empty(Ui.inactiveBars);
 			Assert.Equal(types, Ui.activeBars.Select(b => b.type));
 			Ev.playerDeath(Player);
-			game.Run("frames 300");
+			game.Run("frames 120");
 			Assert.Equal(6, Ui.activeBars.Count);
 			Ev.playerRevive(Player);
 			game.Run("frames 245");
@@ -232,13 +226,14 @@ namespace Tests
 			Assert.Single(Ui.inactiveBars);
 		}
 
-		// Job 27: revive with HARD; short of HARD the first covering pack goes to billing (unpaid: unlocked at normal speed); revive by video
+		// Job 27: a death opens the revive offer; revive with HARD; short of HARD the first covering pack goes to billing (unpaid: unlocked; paid: revived); revive by video; each at normal speed; the offer's countdown ends the run
 		[Fact]
 		public void Revive()
 		{
 			Game game = Started(g => g.Get<CurrencyStateModel>().IncreaseCurrency(Currency.Type.HARD, 15));
 			CurrencyStateModel wallet = game.Get<CurrencyStateModel>();
-			Die();
+			Ev.playerDeath(Player);
+			Assert.Equal(LevelUI.State.REVIVE1, Ui.state);
 			Assert.True(Active("ReviveScreen"));
 			game.Run("click LevelUI ButtonRevive");
 			Assert.Equal(5, wallet.GetCurrencyAmount(Currency.Type.HARD));
@@ -247,7 +242,7 @@ namespace Tests
 			Assert.True(Active("WhiteFlash"));
 			game.Run("frames 30");
 			Assert.False(Active("WhiteFlash"));
-			Die();
+			Ev.playerDeath(Player);
 			int start = game.Log.Length;
 			game.Run("click LevelUI ButtonRevive");
 			string log = game.Log.Substring(start);
@@ -258,11 +253,22 @@ namespace Tests
 			Assert.False(Active("LockScreenPanel"));
 			Assert.Equal(LevelUI.State.REVIVE1, Ui.state);
 			Assert.Equal(5, wallet.GetCurrencyAmount(Currency.Type.HARD));
+			game.Get<BillingService>().SetNextPurchaseAnswer(BillingResult.Status.Success);
+			game.Run("click LevelUI ButtonRevive");
+			Assert.Equal(LevelUI.State.RUN, Ui.state);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(15, wallet.GetCurrencyAmount(Currency.Type.HARD));
+			Ev.playerDeath(Player);
 			game.Run("click LevelUI ButtonReviveVideoReward");
 			Assert.True(GameRuntime.Runtime.isReviveVideoWatched);
 			Assert.Equal(LevelUI.State.RUN, Ui.state);
 			Assert.Equal(PlayerState.RUNNING, Player.state);
 			Assert.False(Active("LockScreenPanel"));
+			Assert.Equal(1f, Time.timeScale);
+			Ev.playerDeath(Player);
+			game.Run("frames 160");
+			Assert.Equal(LevelUI.State.RUN_OVER, Ui.state);
+			Assert.Contains("Title \"Run over\"", game.Print());
 		}
 
 		// Job 28: end screens by outcome and end idle; Try again restarts; Continue saves and goes to the map with a due interstitial; Back to menu quits
@@ -451,21 +457,18 @@ namespace Tests
 			o.Trigger(body, 0f);
 			Ev.playerDeath(Player);
 			Assert.Equal(0f, Moved(game, o, 3));
-			GameObject coin = new GameObject("Coin");
-			coin.layer = Pickup.Layer;
-			coin.transform.position = o.transform.position + new Vector3(0.5f, 0f, 0f);
-			Pickup pickup = coin.AddComponent<Pickup>();
+			Pickup coin = Game.Find<Pickup>("Coin");
 			GameObject own = new GameObject("OwnCoin");
 			own.layer = Pickup.Layer;
 			own.transform.SetParent(o.transform, false);
 			Pickup ownPickup = own.AddComponent<Pickup>();
-			o.CollisionEnter(o._selfCollider, coin.AddComponent<BoxCollider>());
-			o.CollisionEnter(o._selfCollider, own.AddComponent<BoxCollider>());
+			own.AddComponent<BoxCollider>().isTrigger = true;
+			o.Trigger(body, 0f);
+			game.Run("frames 14");
 			Assert.False(ownPickup.bouncing);
-			game.Run("frames 5");
-			Assert.True(pickup.bouncing && coin.transform.position.y > 0f && coin.transform.position.x > o.transform.position.x + 0.5f);
+			Assert.True(coin.bouncing && coin.transform.position.y > 0f && coin.transform.position.z < 20f);
 			game.Run("frames 60");
-			Assert.False(pickup.bouncing);
+			Assert.False(coin.bouncing);
 			Assert.Equal(0f, coin.transform.position.y);
 			o.Trigger(body, 0f);
 			o.gameObject.SetActive(false);

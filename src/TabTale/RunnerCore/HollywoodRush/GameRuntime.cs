@@ -4,8 +4,9 @@ namespace TabTale.RunnerCore.HollywoodRush
 {
 	/// <summary>
 	/// The level's singleton: speed, score, multiplier, high score, revive purchase, powerup
-	/// durations and the level config. Its Start starts the level (gameInitialized). The run itself
-	/// (running, lanes, pickups, death) raises its events through the hubs from outside.
+	/// durations and the level config. Its Start starts the level (gameInitialized), and a death opens
+	/// the revive offer. The run itself (running, lanes, pickups, death) raises its events through
+	/// the hubs from outside.
 	/// Add it to the level scene before the other level scripts, so it awakes first.
 	/// </summary>
 	public class GameRuntime : GameView
@@ -63,6 +64,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 			core.hardCurrencyCollected += OnHardCurrencyCollected;
 			core.levelRestart += ResetRun;
 			GameEventManager.Events.levelEnd += OnLevelEnd;
+			GameEventManager.Events.playerDeath += OnPlayerDeath;
 			GameEventManager.Events.tutorialEnd += OnTutorialEnd;
 		}
 
@@ -152,6 +154,12 @@ namespace TabTale.RunnerCore.HollywoodRush
 		private void OnHardCurrencyCollected(Currency currency, int value)
 		{
 			currencyState.IncreaseCurrency(Currency.Type.HARD, value);
+		}
+
+		// A death opens the revive offer; its countdown's end (endIdle) ends the run.
+		private void OnPlayerDeath(PlayerController player)
+		{
+			LevelUI.instance.SetState(LevelUI.State.REVIVE1);
 		}
 
 		private void OnTutorialEnd()

@@ -660,6 +660,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		{
 			DarkTonic.MasterAudio.MasterAudio.PlaySound("menu_press");
 			reviveScreen.videoReward.gameObject.SetActive(false);
+			ScreenUnlock ();
 			GameEventManager.Events.playerRevive(PlayerController.player);
 			DarkTonic.MasterAudio.MasterAudio.ResumeAllPlaylists();
 		}

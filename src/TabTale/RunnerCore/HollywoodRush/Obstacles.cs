@@ -4,7 +4,8 @@ namespace TabTale.RunnerCore.HollywoodRush
 {
 	/// <summary>
 	/// An obstacle that the player sets off: the player's collider entering its trigger calls
-	/// Trigger once per run; the base Trigger fires the animator's "Trigger". Start readies it.
+	/// Trigger once per run; the base Trigger fires the animator's "Trigger". Other contacts go to
+	/// its ICollisionListener. Start readies it.
 	/// </summary>
 	public class TriggerableObstacle : MonoBehaviour
 	{
@@ -63,6 +64,11 @@ namespace TabTale.RunnerCore.HollywoodRush
 			if (other.gameObject.GetComponentInParent<PlayerController>() != null)
 			{
 				OnPlayerEntered(other);
+			}
+			else
+			{
+				// Anything else is handed to the obstacle's collision listener, if it has one.
+				(this as ICollisionListener)?.CollisionEnter(_selfCollider, other);
 			}
 		}
 
