@@ -4,9 +4,9 @@ namespace TabTale.RunnerCore.HollywoodRush
 {
 	/// <summary>
 	/// The level's singleton: speed, score, multiplier, high score, revive purchase, powerup
-	/// durations and the level config. Its Start starts the level (gameInitialized), and a death opens
-	/// the revive offer. The run itself (running, lanes, pickups, death) raises its events through
-	/// the hubs from outside.
+	/// durations and the level config. Its Start starts the level (gameInitialized), and a death
+	/// opens the revive offer. The run itself (running, lanes, pickups, death) raises its events
+	/// through the hubs from outside.
 	/// Add it to the level scene before the other level scripts, so it awakes first.
 	/// </summary>
 	public class GameRuntime : GameView
