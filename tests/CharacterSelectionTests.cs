@@ -241,8 +241,17 @@ namespace Tests
 			g.Get<UnlockScreenCompletedSignal>().Dispatch();
 			Assert.True(g.Get<InventoryStateModel>().GetItem("CheerGirl").inUse);
 			Assert.False(g.Get<InventoryStateModel>().GetItem("CasCasualkovich").inUse);
+			// A sync while an unowned character shows keeps the selection.
+			Tap(g, 1);
+			g.Get<ModelSyncCompletedSignal>().Dispatch();
+			Assert.True(g.Get<InventoryStateModel>().GetItem("CheerGirl").inUse);
+			Assert.False(Char("HungryGirl").inUse);
+			// The screen's handlers leave the shop and a touch kit that outlive it.
+			UnityEngine.Object.DontDestroyOnLoad(TTouchKit.instance);
 			g.Run("back");
 			Assert.Equal("Map", Application.loadedLevelName);
+			Assert.DoesNotContain(Game.Handlers(TTShop.instance, "onShopClosedEvent"), h => h is CharacterSelection);
+			Assert.DoesNotContain(Game.Handlers(TTouchKit.instance, "tapGestureEvent"), h => h is CharacterSelection);
 			Open(x => Own(x, "BennyHipster", true)).Run("click CharacterSelection onButtonBackTap");
 			Assert.Equal("Map", Application.loadedLevelName);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using strange.extensions.context.impl;
 using UnityEngine;
 using Xunit;
@@ -31,6 +32,15 @@ namespace Tests
 		public static T Find<T>(string name) where T : Component
 		{
 			return GameObject.Find(name).GetComponent<T>();
+		}
+
+		/// <summary>
+		/// The objects whose handlers the named event of the source holds.
+		/// </summary>
+		public static object[] Handlers(object source, string eventName)
+		{
+			Delegate handlers = (Delegate)source.GetType().GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source);
+			return handlers == null ? new object[0] : Array.ConvertAll(handlers.GetInvocationList(), h => h.Target);
 		}
 
 		public Game Run(params string[] commands)

@@ -167,6 +167,8 @@ namespace Tests
 				Ui.ButtonPause();
 				Assert.Equal(s, Ui.state);
 				Assert.False(Active("PauseScreen"));
+				Assert.Equal(s == LevelUI.State.REVIVE1, Active("ReviveScreen"));
+				Assert.Equal(s == LevelUI.State.RUN_OVER, Active("RunEndScreen"));
 			}
 			Assert.Equal(1, pauses);
 		}
@@ -314,6 +316,15 @@ namespace Tests
 			game.Run("click LevelUI ButtonTryAgain");
 			Assert.Contains("I N T E R S T I T I A L  D O N E", game.Log);
 			Assert.Equal(LevelUI.State.RUN, Ui.state);
+			// A second press while the interstitial is pending restarts once, not again at its end.
+			game.Run("frames 1800");
+			Ev.runEnd(RunEndScreen.State.LOSE);
+			int restarts = 0;
+			Core.levelRestart += () => restarts++;
+			Ui.ButtonTryAgain();
+			Ui.ButtonTryAgain();
+			game.Run("frames 2");
+			Assert.Equal(1, restarts);
 			Ev.runEnd(RunEndScreen.State.LOSE);
 			game.Run("click LevelUI ButtonBackToMenu");
 			Assert.Equal("Map", Application.loadedLevelName);
@@ -474,6 +485,10 @@ namespace Tests
 			o.gameObject.SetActive(false);
 			o.gameObject.SetActive(true);
 			Assert.Equal(0f, Moved(game, o, 3));
+			o.Trigger(body, 0f);
+			Ev.playerDeath(Player);
+			Ev.playerRevive(Player);
+			Assert.False(Active("MovingObstacle"));
 		}
 
 		// Job 32: the moving bouncer starts ahead by its offset; triggered it moves back along its lane; death, third star, end idle stop it; revive clears it
@@ -538,6 +553,9 @@ namespace Tests
 			Assert.Equal(0.3f, width, 4);
 			w.GetSideStepPosition(new Vector3(-0.1f, 0f, 10f), w.leftWaypoint, 10f, 2f, Direction.FORWARD, Direction.LEFT, out turning, out width);
 			Assert.Equal(0.4f, width, 4);
+			Vector3 curved = w.GetSideStepPosition(new Vector3(-0.5f, 0f, 10f), w.leftWaypoint, 10f, 2f, Direction.FORWARD, Direction.LEFT, out turning, out width, AnimationCurve.Linear(0f, 0f, 1f, 1f));
+			Assert.Equal(-4f, curved.x, 3);
+			Assert.Equal(110f, curved.z, 3);
 			w.leftTurnPath = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			Assert.Equal(Vector3.zero, w.GetSideStepPosition(Vector3.zero, w.leftWaypoint, 10f, 2f, Direction.FORWARD, Direction.LEFT, out turning, out width));
 			Assert.True(turning);
@@ -564,6 +582,15 @@ namespace Tests
 			Vector3 step, up;
 			w.GetStepPosition(new Vector3(0f, 0f, 50f), 10f, out step, out up);
 			Assert.Equal(new Vector3(0f, 1f, 0f), up);
+			w.UpdatePosition();
+			Assert.Equal(new Vector3(0f, 4f, 70f), w.GetPosition(new Vector3(0f, 0f, 80f), 10f, Direction.BACKWARDS));
+			// A turned lane's width planes turn with it.
+			w.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+			w.UpdatePosition();
+			bool turning;
+			float width;
+			w.GetSideStepPosition(w.transform.position, w.rightWaypoint, 0f, 0f, Direction.FORWARD, Direction.RIGHT, out turning, out width);
+			Assert.Equal(0.5f, width, 4);
 		}
 
 		// Job 35: signed in, friends' points to pass follow the score and move on as they are passed; then the run score; big pictures replace the placeholder
@@ -596,6 +623,11 @@ namespace Tests
 			}
 			Core.scoreIncreased(10f);
 			Assert.Equal("15611", n.scoreText.text);
+			Core.levelRestart();
+			Core.runStart();
+			Core.scoreIncreased(100f);
+			Core.scoreIncreased(100f);
+			Assert.Equal("360", n.scoreText.text);
 			File.Delete(big);
 			File.Delete(small);
 

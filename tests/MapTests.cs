@@ -288,6 +288,8 @@ namespace Tests
 
 			game.Run("click MapGuiControl onButtonCharacterSelectionTap");
 			Assert.Equal("CharacterSelection", Application.loadedLevelName);
+			Assert.DoesNotContain(Game.Handlers(TTShop.instance, "onShopClosedEvent"), h => h is MapGuiControl);
+			Assert.DoesNotContain(Game.Handlers(TTShop.instance, "onShopOpenEvent"), h => h is MapGuiControl);
 			Assert.NotNull(GameObject.Find("CharSelectionUI"));
 			Assert.Contains("LogEvent shopEntered", game.Log);
 		}

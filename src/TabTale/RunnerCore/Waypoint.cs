@@ -67,8 +67,8 @@ namespace TabTale.RunnerCore
 
             // The width planes sit Width to either side of the centre and face inward, so their
             // distance is positive while a point is inside the band.
-            rightWidthPlane.SetNormalAndPosition(-selfTransform.right, selfTransform.TransformPoint((selfTransform.right * Width)));
-            leftWidthPlane.SetNormalAndPosition(selfTransform.right, selfTransform.TransformPoint((-selfTransform.right * Width)));
+            rightWidthPlane.SetNormalAndPosition(-selfTransform.right, selfTransform.TransformPoint((Vector3.right * Width)));
+            leftWidthPlane.SetNormalAndPosition(selfTransform.right, selfTransform.TransformPoint((-Vector3.right * Width)));
             return selfOrigin;
         }
 
@@ -88,8 +88,8 @@ namespace TabTale.RunnerCore
 
             if (forwardPath.length > 0)
             {
-                // The curve's last key time is the path's length along forward.
-                Vector3 endPathPointOnForwardVector = selfTransform.forward * forwardPath[forwardPath.length - 1].time;
+                // The curve's last key time is the path's length along forward from the origin.
+                Vector3 endPathPointOnForwardVector = selfOrigin + selfTransform.forward * forwardPath[forwardPath.length - 1].time;
                 float yEval = 0;
                 // Heights are applied only when this dot product is non-positive; outside that
                 // range the position keeps its flat y.
@@ -215,7 +215,7 @@ namespace TabTale.RunnerCore
 
                     float distanceFromSelf = targetPosition.magnitude;
 
-                    float directionFromRootToTarget = Mathf.Sqrt(
+                    float directionFromRootToTarget = Mathf.Abs(
                             DistanceFromForwardDirection(from)
                         );
 

@@ -122,7 +122,8 @@ namespace TabTale.RunnerCore.HollywoodRush
 			{
 				currencyStateModel.IncreaseCurrency(Currency.Type.SOFT, 0);
 			}
-			// The shop-closed event gets two handlers here, and both re-read the database.
+			// The shop-closed event gets two handlers here, and both re-read the database. Both are
+			// removed in OnDestroy, as are the gesture handlers.
 			TTShop.instance.onShopClosedEvent += onShopClosedUpdateCurrencyPanels;
 			contactingStorePanel.gameObject.SetActive(false);
 			backButtonManager.AddBackButtonHandler(OnButtonBackAndroid);
@@ -321,6 +322,15 @@ namespace TabTale.RunnerCore.HollywoodRush
 			networkCheck.networkConnectionChangedSignal.RemoveListener(OnInternetConnectionCheck);
 			backButtonManager.RemoveBackButtonHandler(OnButtonBackAndroid);
 			RemoveListeners();
+			TTouchKit.instance.DragGestureStartEvent -= onDragStart;
+			TTouchKit.instance.DragGestureEvent -= onDragActive;
+			TTouchKit.instance.DragGestureEndEvent -= onDragEnd;
+			TTouchKit.instance.tapGestureEvent -= onTap;
+			if (TTShop.instance != null)
+			{
+				TTShop.instance.onShopClosedEvent -= onShopClosedUpdateCurrencyPanels;
+				TTShop.instance.onShopClosedEvent -= UpdateUIOnShopClosed;
+			}
 		}
 
 		/// <summary>
@@ -632,10 +642,15 @@ namespace TabTale.RunnerCore.HollywoodRush
 
 		public void onButtonSelectTap()
 		{
-			// Deselects everything first, so only the current character stays in use.
-			DeselectAllCharacters();
+			// Only an owned character can be selected. Everything is deselected first, so only the
+			// current character stays in use.
 			ItemConfigData config = itemConfigModel.GetConfig(currentCharacter.itemConfigID);
 			ItemData item = inventoryStateModel.GetItem(config.id);
+			if (item == null)
+			{
+				return;
+			}
+			DeselectAllCharacters();
 			inventoryStateModel.SetItemInUse(config.id);
 			currentCharacter.inUse = true;
 			UpdateCharacterInfo(currentCharacter);

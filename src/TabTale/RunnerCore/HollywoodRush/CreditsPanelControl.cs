@@ -80,8 +80,9 @@ namespace TabTale.RunnerCore.HollywoodRush
 
 		public void OnEndDrag(PointerEventData point)
 		{
-			// Resumes after a drag. If the text is already at the top, MovingText removes itself
-			// on the next frame.
+			// Resumes after a drag, with one subscription even if the delay already added it. If the
+			// text is already at the top, MovingText removes itself on the next frame.
+			updated -= MovingText;
 			updated += MovingText;
 		}
 	}

@@ -439,6 +439,12 @@ namespace TabTale.RunnerCore.HollywoodRush
 		#region State Machine
 		public void SetState(State newState)
 		{
+			// Pause is refused while the run is over, reviving, idling at the end or counting down,
+			// before any panel is hidden. This stops a pause, for example from the back button, from
+			// hiding those screens or restarting the countdown.
+			if (newState == State.PAUSE && (_state == State.RUN_OVER || _state == State.REVIVE1 || _state == State.END_IDLE || _state == State.COUNT)) {
+				return;
+			}
 			// Every state change hides all panels first, and then each case shows only what its
 			// state needs. A new state must re-show its own panels.
 			DeactivateAll();
@@ -466,12 +472,6 @@ namespace TabTale.RunnerCore.HollywoodRush
 					CoreEventManager.Events.runResume();
 					break;
 				case State.PAUSE:
-					// Pause is refused while the run is over, reviving, idling at the end or
-					// counting down. This stops a pause, for example from the back button, from
-					// reopening the pause screen over those screens or restarting the countdown.
-					if (_state == State.RUN_OVER || _state == State.REVIVE1 || _state == State.END_IDLE || _state == State.COUNT) {
-						return;
-					}
 					CoreEventManager.Events.runPause();
 					DarkTonic.MasterAudio.MasterAudio.PauseEverything();
 					pauseScreen.gameObject.SetActive(true);
@@ -726,8 +726,8 @@ namespace TabTale.RunnerCore.HollywoodRush
 					Debug.LogError(" = = = = = = = T R Y   A G A I N   I N T E R S T I T I A L   D I S P A T C H E D = = = = = = = = ");
 					
 					// A second Try Again press while an interstitial is pending restarts at once
-					// and clears the flag. The listener added for the first press stays registered
-					// until the interstitial completes.
+					// and clears the flag. The restart drops the listener added for the first
+					// press.
 					if (_didPressTryAgain)
 					{
 						Debug.Log("ButtonTryAgain - Force level restart");
@@ -742,7 +742,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 						_didPressTryAgain = true;
 
 						// The listener removes itself in OnInterstitialDone, so it fires once per
-						// request.
+						// request; a restart before then removes it too.
 						interstitialDoneSignal.AddListener(OnInterstitialDone);
 						requestInterstitialSignal.Dispatch();
 					}
@@ -750,9 +750,10 @@ namespace TabTale.RunnerCore.HollywoodRush
 				}
 				else
 				{
-					// In this branch no restart is triggered, so pressing Try Again does nothing
-					// beyond the level-end event.
 					Debug.LogError(" = = = = = = = T R Y   A G A I N  -  N O   I N T E R S T I T I A L = = = = = = = = ");
+
+					// Restart the level
+					CoreEventManager.Events.levelRestart();
 				}
 			}
 			else
@@ -981,6 +982,11 @@ namespace TabTale.RunnerCore.HollywoodRush
 
 			updater -= UpdateActivatables;
 			updater -= UpdatePowerupBars;
+
+			// A Try Again still waiting for its interstitial is dropped, so the interstitial's end
+			// does not restart the level again.
+			interstitialDoneSignal.RemoveListener(OnInterstitialDone);
+			_didPressTryAgain = false;
 
 			_softCurrencyCount = 0;
 			_scoreCount = 0;

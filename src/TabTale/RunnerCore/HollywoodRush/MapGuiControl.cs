@@ -212,8 +212,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 			interstitialDoneSignal.AddListener (AdClosedOrFailed);
 			RefreshScoreDataOnSceneLoad ();
 			modelSyncCompletedSignal.AddListener (SyncComplete);
-			// These shop handlers are never removed in OnDestroy, so they stay attached to the
-			// shop instance after this map is destroyed.
+			// The shop outlives this map, so these handlers are removed again in OnDestroy.
 			if (TTShop.instance != null) {
 				TTShop.instance.onShopClosedEvent += CheckExclamation_Shop;
 				TTShop.instance.onShopClosedEvent += CheckExclamation_Me;
@@ -256,6 +255,14 @@ namespace TabTale.RunnerCore.HollywoodRush
 			interstitialDoneSignal.RemoveListener (AdClosedOrFailed);
 			rewardedAdResultSignal.RemoveListener (OnRewardVideoSignal);
 			modelSyncCompletedSignal.RemoveListener (SyncComplete);
+			PsdkSingleton<PsdkEventSystem>.Instance.onPsdkReady -= OnPsdkReady;
+			if (TTShop.instance != null) {
+				TTShop.instance.onShopClosedEvent -= CheckExclamation_Shop;
+				TTShop.instance.onShopClosedEvent -= CheckExclamation_Me;
+				TTShop.instance.onShopClosedEvent -= CheckIfVideoIsAvailable;
+				TTShop.instance.onShopClosedEvent -= ReEnableCamera;
+				TTShop.instance.onShopOpenEvent -= DisableCameraForShop;
+			}
 		}
 		
 		public void SyncComplete(){
@@ -380,8 +387,8 @@ namespace TabTale.RunnerCore.HollywoodRush
 				manager.setupButtonsAndGates ();
 				unlockGateAndStartEffects ();
 			}else{
-				// Shortfall of hard currency opens the store on the SOFT tab.
-				TTShop.OpenShopStorePanel(Currency.Type.SOFT);
+				// Shortfall of hard currency opens the store on the HARD tab.
+				TTShop.OpenShopStorePanel(Currency.Type.HARD);
 			}
 		}
 

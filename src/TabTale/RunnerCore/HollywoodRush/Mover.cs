@@ -10,6 +10,8 @@ namespace TabTale.RunnerCore.HollywoodRush
   public class Mover<T> : ISubscribable where T : IMovable
   {
     private List<T> _movables = new List<T>();
+    // The movables stopped by a death, kept so that the revive can clear them.
+    private List<T> _stoppedByDeath = new List<T>();
 
     protected bool _isSubscribed = false;
 
@@ -91,6 +93,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 
     private void OnPlayerDeath(PlayerController player)
     {
+      _stoppedByDeath.AddRange(_movables);
       StopAll();
 
       // Removing before adding keeps at most one revive handler attached, however many deaths come
@@ -103,17 +106,19 @@ namespace TabTale.RunnerCore.HollywoodRush
     {
       GameEventManager.Events.playerRevive -= OnPlayerRevive;
 
-      foreach(T movable in _movables)
+      foreach(T movable in _stoppedByDeath)
       {
         movable.Clear();
       }
 
+      _stoppedByDeath.Clear();
       _movables.Clear();
     }
 
     private void OnLevelRestart()
     {
       GameEventManager.Events.playerRevive -= OnPlayerRevive;
+      _stoppedByDeath.Clear();
     }
 
     /// <summary>

@@ -85,11 +85,15 @@ namespace TabTale.RunnerCore.HollywoodRush
     private void OnRunStart()
     {
       Debug.LogWarning("OnRunStart called");
-      // Points back at the lowest-scoring entry at the start of each run.
+      // Points back at the lowest-scoring entry at the start of each run, and leaves the top mode
+      // that a previous run may have reached.
       currentIndex = friendScoreData.Count - 1;
       if(currentIndex >= 0)
       {
         image.sprite = friendScoreData[currentIndex].sprite;
+        CoreEventManager.Events.scoreIncreased -= OnScoreIncreasedTop;
+        CoreEventManager.Events.scoreIncreased -= OnScoreIncreased;
+        CoreEventManager.Events.scoreIncreased += OnScoreIncreased;
       }
       else
       {
@@ -238,11 +242,13 @@ namespace TabTale.RunnerCore.HollywoodRush
         Debug.LogWarningFormat("******2 URL IS: {0}", friend.url);
         if (www != null)
         {
-          www.texture.filterMode = FilterMode.Point;
+          // Each read of www.texture makes a new texture, so it is read once.
+          Texture2D texture = www.texture;
+          texture.filterMode = FilterMode.Point;
           // Only textures wider than 10 pixels replace the placeholder sprite.
-          if (www.texture.width > 10)
+          if (texture.width > 10)
           {
-            friend.sprite = Sprite.Create(www.texture, new Rect(0, 0, (float)www.texture.width, (float)www.texture.height), new Vector2(0.5f, 0.5f));
+            friend.sprite = Sprite.Create(texture, new Rect(0, 0, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
           }
           Debug.LogWarning("friend Indicator coroutine - Creating image!");
           // Refreshes the shown picture after each download, since the current target's sprite may

@@ -267,8 +267,8 @@ namespace TabTale.RunnerCore.HollywoodRush
       
       progress += amount;
       
-      // Must achieve segment
-      if (progress >= starRequirement) {
+      // Must achieve segment; one amount may cross several thresholds.
+      while (progress >= starRequirement) {
         lastStarReached++;
         
         // Cap at 3
@@ -362,9 +362,8 @@ namespace TabTale.RunnerCore.HollywoodRush
 
     private void OnRunStart()
     {
-      // Always reports segment 1 at 0, even when stars were already reached before this run
-      // started.
-      GameEventManager.Events.objectiveProgressed.Invoke(1, 0f, formattedProgress);
+      // Reports the current segment and its fraction, which is segment 1 at 0 for a new objective.
+      GameEventManager.Events.objectiveProgressed.Invoke(System.Math.Min(lastStarReached + 1, 3), (progress - previousStarRequirement) / (starRequirement - previousStarRequirement), formattedProgress);
     }
 
     #endregion
