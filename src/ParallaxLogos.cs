@@ -17,8 +17,7 @@ public class ParallaxLogos : MonoBehaviour
 	private void Start()
 	{
 		pos = transform.localPosition;
-		int i = 0;
-		for (int num = logos.Length; i < num; i++)
+		for (int i = 0; i < logos.Length; i++)
 		{
 			logos[i].tweenLogo(UnityEngine.Random.Range(0f, 6f), UnityEngine.Random.Range(2f, 5f));
 		}

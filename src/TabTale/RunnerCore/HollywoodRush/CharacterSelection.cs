@@ -36,7 +36,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		public DeltaDNAManagerEvents deltaDna { get; set; }
 
 		[Inject]
-		public ModelSyncCompletedSignal completeModalSyncSignal { get; set; }
+		public ModelSyncCompletedSignal modelSyncCompletedSignal { get; set; }
 
 		[Inject]
 		public SocialNetworkLoginCompletedSignal socialNetworkLoginCompletedSignal { get; set; }
@@ -75,11 +75,10 @@ namespace TabTale.RunnerCore.HollywoodRush
 			// orderInList as a node index, so order values are expected to be 0..n-1.
 			characters.Sort((CharacterData p, CharacterData q) => p.orderInList.CompareTo(q.orderInList));
 			characterSlider.CreateSlots(characters.Count);
-			int i = 0;
 			// Runs over the slot count, so CreateSlots is expected to make one slot per character.
 			// All preview models share characterPreview at double scale, and only one is shown at
 			// a time.
-			for (int count = characterSlider.slots.Count; i < count; i++)
+			for (int i = 0; i < characterSlider.slots.Count; i++)
 			{
 				characters[i].transform.parent = characterSlider.slots[i];
 				characters[i].transform.localPosition = Vector3.zero;
@@ -92,18 +91,17 @@ namespace TabTale.RunnerCore.HollywoodRush
 			}
 			// Opens on the first in-use character. If none is in use, index 0 becomes current but
 			// the slider is not moved.
-			int num = 0;
-			int j = 0;
-			for (int count2 = characters.Count; j < count2; j++)
+			int currentIndex = 0;
+			for (int j = 0; j < characters.Count; j++)
 			{
 				if (characters[j].inUse)
 				{
 					characterSlider.feelGoodScroller.SlideToNode(j);
-					num = j;
+					currentIndex = j;
 					break;
 				}
 			}
-			currentCharacter = characters[num];
+			currentCharacter = characters[currentIndex];
 			ShowCurrentCharacterPreviewModel();
 			UpdateCharacterInfo(currentCharacter);
 			TTouchKit.instance.DragGestureStartEvent += onDragStart;
@@ -141,7 +139,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		protected override void AddListeners()
 		{
 			base.AddListeners();
-			completeModalSyncSignal.AddListener(OnSyncCompleted);
+			modelSyncCompletedSignal.AddListener(OnSyncCompleted);
 			socialNetworkLoginCompletedSignal.AddListener(OnSyncCompleted);
 			unlockScreenCompletedSignal.AddListener(OnUnlockDone);
 		}
@@ -149,7 +147,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		protected override void RemoveListeners()
 		{
 			base.RemoveListeners();
-			completeModalSyncSignal.RemoveListener(OnSyncCompleted);
+			modelSyncCompletedSignal.RemoveListener(OnSyncCompleted);
 			socialNetworkLoginCompletedSignal.RemoveListener(OnSyncCompleted);
 			unlockScreenCompletedSignal.RemoveListener(OnUnlockDone);
 		}
@@ -248,12 +246,12 @@ namespace TabTale.RunnerCore.HollywoodRush
 						currentCharacter.previewModel.gameObject.GetComponent<MysteryLook>().setNormalPreview();
 					}
 					charSelectionUI.PopulateCharName(currentCharacter);
-					IAPConfigData iAP = iapConfigModel.GetIAP(itemConfigData.iapConfigId);
+					IAPConfigData iapConfig = iapConfigModel.GetIAP(itemConfigData.iapConfigId);
 					// Converts the price to whole cents. For example, 1.99 becomes 199, and the
 					// int cast truncates any fraction of a cent.
-					int priceInCents = (int)(billingService.GetPriceInLocalCurrency(iAP.id) * 100m);
-					string iSOCurrencySymbol = billingService.GetISOCurrencySymbol(iAP.id);
-					deltaDNAManagerEvents.RealMoneyItemTransactionEvenet(itemConfigData.id, itemConfigData.quantity, itemConfigData.name, "ITEM", priceInCents, iSOCurrencySymbol, itemConfigData.name, "PURCHASE", result.purchaseIAPResult.purchasedItem.receipt, result.purchaseIAPResult.purchasedItem.transactionId);
+					int priceInCents = (int)(billingService.GetPriceInLocalCurrency(iapConfig.id) * 100m);
+					string isoCurrencySymbol = billingService.GetISOCurrencySymbol(iapConfig.id);
+					deltaDNAManagerEvents.RealMoneyItemTransactionEvenet(itemConfigData.id, itemConfigData.quantity, itemConfigData.name, "ITEM", priceInCents, isoCurrencySymbol, itemConfigData.name, "PURCHASE", result.purchaseIAPResult.purchasedItem.receipt, result.purchaseIAPResult.purchasedItem.transactionId);
 				}
 				else
 				{
@@ -264,12 +262,12 @@ namespace TabTale.RunnerCore.HollywoodRush
 			{
 				// Uses the first cost of type Currency. Its key must be a Currency.Type name, or
 				// Enum.Parse throws.
-				GameElementData gameElementData = itemConfigData.costs.Find((GameElementData r) => r.type == GameElementType.Currency);
-				Currency.Type tp = (Currency.Type)Enum.Parse(typeof(Currency.Type), gameElementData.key);
+				GameElementData currencyCost = itemConfigData.costs.Find((GameElementData r) => r.type == GameElementType.Currency);
+				Currency.Type currencyType = (Currency.Type)Enum.Parse(typeof(Currency.Type), currencyCost.key);
 				// Not enough funds opens the store panel for the currency that was needed.
 				if (result.resultCode == BuyItemResultCode.InsufficientCurrency)
 				{
-					TTShop.OpenShopStorePanel(tp);
+					TTShop.OpenShopStorePanel(currencyType);
 					currencyPanels.UpdateOscars();
 					currencyPanels.UpdateCoins();
 				}
@@ -344,11 +342,10 @@ namespace TabTale.RunnerCore.HollywoodRush
 				return;
 			}
 			Ray ray = Camera.main.ScreenPointToRay(currentPos);
-			RaycastHit[] array = Physics.RaycastAll(ray);
-			int i = 0;
-			for (int num = array.Length; i < num; i++)
+			RaycastHit[] hits = Physics.RaycastAll(ray);
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (array[i].collider.gameObject.CompareTag("SelectionRegion"))
+				if (hits[i].collider.gameObject.CompareTag("SelectionRegion"))
 				{
 					startedDrag = true;
 					characterSlider.OnSlideStart(currentPos);
@@ -390,23 +387,22 @@ namespace TabTale.RunnerCore.HollywoodRush
 				return;
 			}
 			Ray ray = Camera.main.ScreenPointToRay(inputPos);
-			RaycastHit[] array = Physics.RaycastAll(ray);
-			int num = array.Length;
+			RaycastHit[] hits = Physics.RaycastAll(ray);
 			// RaycastAll results are unordered, so a Blocker anywhere along the ray cancels the
 			// tap, even one behind a character.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (array[i].collider.gameObject.CompareTag("Blocker"))
+				if (hits[i].collider.gameObject.CompareTag("Blocker"))
 				{
 					return;
 				}
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < hits.Length; j++)
 			{
-				CharacterData component = array[j].collider.gameObject.GetComponent<CharacterData>();
-				if (component != null)
+				CharacterData character = hits[j].collider.gameObject.GetComponent<CharacterData>();
+				if (character != null)
 				{
-					characterSlider.feelGoodScroller.SlideToNode(component.orderInList);
+					characterSlider.feelGoodScroller.SlideToNode(character.orderInList);
 					break;
 				}
 			}
@@ -418,8 +414,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		/// </summary>
 		public void InitFromDatabase()
 		{
-			int i = 0;
-			for (int count = characters.Count; i < count; i++)
+			for (int i = 0; i < characters.Count; i++)
 			{
 				CharacterData characterData = characters[i];
 				ItemConfigData config = itemConfigModel.GetConfig(characterData.itemConfigID);
@@ -518,8 +513,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		/// </summary>
 		public void ShowCurrentCharacterPreviewModel()
 		{
-			int i = 0;
-			for (int count = characters.Count; i < count; i++)
+			for (int i = 0; i < characters.Count; i++)
 			{
 				characters[i].previewModel.gameObject.SetActive(false);
 			}
@@ -549,11 +543,11 @@ namespace TabTale.RunnerCore.HollywoodRush
 			currentCharacter.previewModel.GetComponent<IdleBreaker>().PlayRandomAnimation();
 			charSelectionUI.PopulateCharName(charData);
 			ItemConfigData item = itemConfigModel.GetConfig(charData.itemConfigID);
-			ItemData item2 = inventoryStateModel.GetItem(item.id);
+			ItemData itemData = inventoryStateModel.GetItem(item.id);
 			charSelectionUI.HideAllButtons();
-			if (item2 != null)
+			if (itemData != null)
 			{
-				if (item2.inUse)
+				if (itemData.inUse)
 				{
 					charData.inUse = true;
 					charSelectionUI.btnSelected.gameObject.SetActive(true);
@@ -582,15 +576,15 @@ namespace TabTale.RunnerCore.HollywoodRush
 						// Progress counts as 0 when none is recorded. The target is the first
 						// restriction's value, and the icon is the config's first asset.
 						int collectableValue = 0;
-						int value = item.restrictions[0].value;
+						int requiredValue = item.restrictions[0].value;
 						CollectibleConfigData config = collectibleConfigModel.GetConfig(item.restrictions[0].key);
-						string value2 = config.assets[0].value;
+						string iconName = config.assets[0].value;
 						GameElementData progress = progressStateModel.GetProgress(config.id);
 						if (null != progress)
 						{
 							collectableValue = progress.value;
 						}
-						charSelectionUI.PopulateCollectablePrice(collectableValue, value, value2);
+						charSelectionUI.PopulateCollectablePrice(collectableValue, requiredValue, iconName);
 						break;
 					}
 				case CharacterData.Type.FACEBOOK:
@@ -615,8 +609,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		/// </summary>
 		public void DeselectAllCharacters()
 		{
-			int i = 0;
-			for (int count = characters.Count; i < count; i++)
+			for (int i = 0; i < characters.Count; i++)
 			{
 				ItemConfigData config = itemConfigModel.GetConfig(characters[i].itemConfigID);
 				ItemData item = inventoryStateModel.GetItem(config.id);
@@ -631,8 +624,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 
 		public void OnInternetConnectionCheck(bool b)
 		{
-			int i = 0;
-			for (int count = characters.Count; i < count; i++)
+			for (int i = 0; i < characters.Count; i++)
 			{
 				if (characters[i].mystery)
 				{

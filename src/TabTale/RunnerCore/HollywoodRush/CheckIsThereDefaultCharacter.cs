@@ -37,8 +37,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		public bool PlayerContainDefaultChar()
 		{
 			items = inventoryStateModel.GetItemsInUse();
-			int i = 0;
-			for (int count = items.Count; i < count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
 				if (items[i].category == "char")
 				{
