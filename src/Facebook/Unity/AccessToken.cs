@@ -43,7 +43,7 @@ namespace Facebook.Unity
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             // Permissions are joined with commas, and the expiry is stored as total seconds as
             // text, under the LoginResult keys.
-            dictionary[LoginResult.PermissionsKey] = string.Join(",", this.Permissions.ToArray<string>());
+            dictionary[LoginResult.PermissionsKey] = string.Join(",", this.Permissions.ToArray());
             dictionary[LoginResult.ExpirationTimestampKey] = Utilities.TotalSeconds(this.ExpirationTime).ToString();
             dictionary[LoginResult.AccessTokenKey] = this.TokenString;
             dictionary[LoginResult.UserIdKey] = this.UserId;

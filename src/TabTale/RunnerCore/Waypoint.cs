@@ -93,7 +93,7 @@ namespace TabTale.RunnerCore
                 float yEval = 0;
                 // Heights are applied only when this dot product is non-positive; outside that
                 // range the position keeps its flat y.
-                bool evaluate = Vector3.Dot(nextObstaclePos, from - endPathPointOnForwardVector - nextObstaclePos) <= 0 ? true : false;
+                bool evaluate = Vector3.Dot(nextObstaclePos, from - endPathPointOnForwardVector - nextObstaclePos) <= 0;
 
                 if (direction == Direction.FORWARD)
                 {
@@ -143,7 +143,7 @@ namespace TabTale.RunnerCore
                 Vector3 endPathPointOnForwardVector = selfOrigin + selfTransform.forward * forwardPath[forwardPath.length - 1].time;
                 
                 float directionEval = 0;
-                bool evaluate = Vector3.Dot(nextObstaclePos, from - endPathPointOnForwardVector - nextObstaclePos) <= 0 ? true : false;
+                bool evaluate = Vector3.Dot(nextObstaclePos, from - endPathPointOnForwardVector - nextObstaclePos) <= 0;
 
                 if (direction == Direction.FORWARD)
                 {
@@ -290,7 +290,7 @@ namespace TabTale.RunnerCore
             {
                 Vector3 endPathPointOnForwardVector = selfOrigin + selfTransform.forward * forwardPath[forwardPath.length - 1].time;
                 float yEval = 0;
-                bool evaluate = Vector3.Dot(outVector, from - endPathPointOnForwardVector - outVector) <= 0 ? true : false;
+                bool evaluate = Vector3.Dot(outVector, from - endPathPointOnForwardVector - outVector) <= 0;
 
                 if (direction == Direction.FORWARD)
                 {

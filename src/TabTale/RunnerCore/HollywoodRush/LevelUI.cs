@@ -864,7 +864,6 @@ namespace TabTale.RunnerCore.HollywoodRush
 		private void OnScoreIncresed(float value)
 		{
 			_scoreCount += value;
-			float newValue = GameRuntime.Runtime.highScore - _scoreCount;
 
             scoreText.text = ((int)_scoreCount).ToString ();
 		}
@@ -895,7 +894,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 		{
 			// This moves at 1000 UI units per unscaled second, so the 380-unit slide in takes
 			// about 0.38 seconds. It stops once x reaches 0.
-			currencyPanel.rootPanel.anchoredPosition = Vector2.MoveTowards(currencyPanel.rootPanel.anchoredPosition, new Vector2(-0, -138), Time.unscaledDeltaTime * 1000f);
+			currencyPanel.rootPanel.anchoredPosition = Vector2.MoveTowards(currencyPanel.rootPanel.anchoredPosition, new Vector2(0, -138), Time.unscaledDeltaTime * 1000f);
 			if(currencyPanel.rootPanel.anchoredPosition[0] <= 0)
 			{
 				updater -= CurrencyPanelTween;
@@ -1162,10 +1161,9 @@ namespace TabTale.RunnerCore.HollywoodRush
 		public void StartCountDown()
 		{
 			_currentCountDownTimer = CountDownCooldown;
-			// Seeding one above the first Ceil value makes the first CountDown tick show the
-			// starting digit. With 2.1 this gives 3, and Ceil(2.1) is also 3, which is below 3?
-			// No: the first tick shows nothing until Ceil drops to 2. Keep this relation in mind
-			// when changing CountDownCooldown.
+			// Seeded at the whole part plus one: with 2.1 this is 3, equal to Ceil(2.1), so the
+			// first tick shows nothing and the first digit appears when Ceil drops to 2. Keep this
+			// relation in mind when changing CountDownCooldown.
 			_lastValue = (int)_currentCountDownTimer + 1;
 
 			// This reads the scale through the static instance rather than this object.

@@ -337,7 +337,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 			// an Animator and a LevelNumberScipt in a parent.
 			manager.gateObjects[keyUnlocksGateIndex].GetComponent<Animator>().SetTrigger("GateMap_CutTrigger");
 			manager.gateObjects[keyUnlocksGateIndex].GetComponentInParent<LevelNumberScipt>().isUnlocked = true;
-			ParticleSystem tsunamiEffect = (ParticleSystem)GameObject.Instantiate(gateOpenTsunamiEffect.GetComponent<ParticleSystem>());
+			ParticleSystem tsunamiEffect = GameObject.Instantiate(gateOpenTsunamiEffect.GetComponent<ParticleSystem>());
 			tsunamiEffect.enableEmission = true;
 		}
 

@@ -248,7 +248,7 @@ namespace TabTale.RunnerCore.HollywoodRush
           // Only textures wider than 10 pixels replace the placeholder sprite.
           if (texture.width > 10)
           {
-            friend.sprite = Sprite.Create(texture, new Rect(0, 0, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+            friend.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
           }
           Debug.LogWarning("friend Indicator coroutine - Creating image!");
           // Refreshes the shown picture after each download, since the current target's sprite may
