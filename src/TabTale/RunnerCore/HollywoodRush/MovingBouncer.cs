@@ -36,7 +36,7 @@ namespace TabTale.RunnerCore.HollywoodRush
     /// </summary>
     public virtual Vector3 SetCachedOffset()
     {
-      _cachedOffset = TabTale.RunnerCore.HollywoodRush.PlayerController.player._selfTransform.forward * speedMultiplier * triggerDistance;
+      _cachedOffset = PlayerController.player._selfTransform.forward * speedMultiplier * triggerDistance;
       _cachedOffset[2] += _selfCollider.bounds.extents[2];
 
       return _cachedOffset;
@@ -75,7 +75,7 @@ namespace TabTale.RunnerCore.HollywoodRush
 
       _globalLaneWaypoint = GetDirectionWaypoint();
       // Moves the bouncer forward by the given compensation along the player's forward.
-      selfTransform.position += TabTale.RunnerCore.HollywoodRush.PlayerController.player._selfTransform.forward * compensation;
+      selfTransform.position += PlayerController.player._selfTransform.forward * compensation;
       StartMoving();
 
       // Removing before adding keeps a single revive handler, even if the bouncer is triggered
@@ -97,21 +97,21 @@ namespace TabTale.RunnerCore.HollywoodRush
 
       // MIDDLE wins over LEFT, and LEFT wins over RIGHT, when the lane flags include more than one
       // lane. No match leaves NONE.
-      if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.MIDDLE))
+      if (lane.Has(Lane.MIDDLE))
       {
         waypointLane = Lane.MIDDLE;
       }
-      else if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.LEFT))
+      else if (lane.Has(Lane.LEFT))
       {
         waypointLane = Lane.LEFT;
       }
-      else if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.RIGHT))
+      else if (lane.Has(Lane.RIGHT))
       {
         waypointLane = Lane.RIGHT;
       }
 
       // The lane value is shifted right by one bit to give the index into the player's waypoints.
-      return TabTale.RunnerCore.HollywoodRush.PlayerController.player.waypoints[(int)waypointLane >> 1];
+      return PlayerController.player.waypoints[(int)waypointLane >> 1];
     }
 
     public override void ResetFromPool()

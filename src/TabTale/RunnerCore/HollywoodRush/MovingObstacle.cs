@@ -95,15 +95,15 @@ namespace TabTale.RunnerCore.HollywoodRush
     {
       Lane waypointLane = Lane.NONE;
 
-      if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.MIDDLE))
+      if (lane.Has(Lane.MIDDLE))
       {
         waypointLane = Lane.MIDDLE;
       }
-      else if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.LEFT))
+      else if (lane.Has(Lane.LEFT))
       {
         waypointLane = Lane.LEFT;
       }
-      else if (lane.Has(TabTale.RunnerCore.HollywoodRush.Lane.RIGHT))
+      else if (lane.Has(Lane.RIGHT))
       {
         waypointLane = Lane.RIGHT;
       }
