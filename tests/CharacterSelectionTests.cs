@@ -101,7 +101,7 @@ namespace Tests
 			get { return Game.Find<SlotSlider>("CharacterSlider").slider.localPosition.x; }
 		}
 
-		// Job 15: opens with the character in use current on its slot, its preview and its button.
+		// Opens with the character in use current on its slot, its preview and its button.
 		[Fact]
 		public void Opens()
 		{
@@ -127,7 +127,7 @@ namespace Tests
 			Assert.Contains("CharName \"???\"\n  ButtonUnlock\n    Price \"30000\"", Tap(g, 2));
 		}
 
-		// Job 16: a tap or a drag slides the slider; the centre trigger makes the character current; neither while the shop is open.
+		// A tap or a drag slides the slider; the centre trigger makes the character current; neither while the shop is open.
 		[Fact]
 		public void Browse()
 		{
@@ -145,7 +145,7 @@ namespace Tests
 			Assert.Contains("CharName \"Han Solo\"\n  ButtonUnlock\n    Price \"50\"\n    PriceIcon [icon_oscar]\nCharacterPreview\n  HanSoloPreview\nCharacterSlider", p);
 		}
 
-		// Job 17: select keeps only the current character in use, shows its icon and the show-off animation.
+		// Select keeps only the current character in use, shows its icon and the show-off animation.
 		[Fact]
 		public void Select()
 		{
@@ -169,7 +169,7 @@ namespace Tests
 			Assert.Equal(1f, a.GetFloat("IdleBreakerID"));
 		}
 
-		// Job 18: unlock with enough currency buys, shows the unlock screen and selects; short opens the shop; unpaid IAP unlocks nothing.
+		// Unlock with enough currency buys, shows the unlock screen and selects; short opens the shop; unpaid IAP unlocks nothing.
 		[Fact]
 		public void Unlock()
 		{
@@ -213,7 +213,7 @@ namespace Tests
 			Assert.Contains(g.Get<AnalyticsService>().lines, l => l.Contains("KawaiChan") && l.Contains("199") && l.Contains("USD"));
 		}
 
-		// Job 19: shop buttons and refreshes; the back key and the back button go to the map.
+		// Shop buttons and refreshes; the back key and the back button go to the map.
 		[Fact]
 		public void BackShopRefresh()
 		{
@@ -256,7 +256,7 @@ namespace Tests
 			Assert.Equal("Map", Application.loadedLevelName);
 		}
 
-		// Job 20: a drag moves the slider, release snaps to the nearest slot (a flick one further), the ends spring back, centre slots grow.
+		// A drag moves the slider, release snaps to the nearest slot (a flick one further), the ends spring back, centre slots grow.
 		[Fact]
 		public void Slider()
 		{
@@ -312,7 +312,7 @@ namespace Tests
 			Assert.Equal("BennyHipster", Sel.currentCharacter.itemConfigID);
 		}
 
-		// Job 21: tap, swipe with direction, drag start/move/end and long press from mouse input.
+		// Tap, swipe with direction, drag start/move/end and long press from mouse input.
 		[Fact]
 		public void Touches()
 		{
@@ -357,7 +357,7 @@ namespace Tests
 			Assert.Equal("", kind(slow));
 		}
 
-		// Job 22: Idle plays; idle breaks come at random intervals with the chance, not during a Breaker state; show-off is id 1.
+		// Idle plays; idle breaks come at random intervals with the chance, not during a Breaker state; show-off is id 1.
 		[Fact]
 		public void IdleBreaks()
 		{
@@ -381,7 +381,7 @@ namespace Tests
 			Assert.Equal(1f, a.GetFloat("IdleBreakerID"));
 		}
 
-		// Job 23: a mystery character's body renderers wear the mystery material; the captured defaults come back.
+		// A mystery character's body renderers wear the mystery material; the captured defaults come back.
 		[Fact]
 		public void Mystery()
 		{
@@ -421,7 +421,7 @@ namespace Tests
 			Assert.Contains("CharName \"???\"\nCharacterPreview", Tap(g, 1));
 		}
 
-		// Job 36: a dispatched ReportSegmentsSignal sends one custom report with the segments as a JSON array.
+		// A dispatched ReportSegmentsSignal sends one custom report with the segments as a JSON array.
 		[Fact]
 		public void ReportSegments()
 		{
@@ -432,7 +432,7 @@ namespace Tests
 			Assert.Equal(new[] { "CustomReport analytics/segmentReport [{\"segmentId\":\"A\",\"level\":1,\"numberOfSpawns\":3,\"numberOfDeaths\":1,\"platform\":\"Android\"},{\"segmentId\":\"B\",\"level\":2,\"numberOfSpawns\":5,\"numberOfDeaths\":0,\"platform\":\"Android\"}]" }, r);
 		}
 
-		// Job 37: AccessToken rejects a missing token, user id, permissions or expiry; ToJson writes the LoginResult keys.
+		// AccessToken rejects a missing token, user id, permissions or expiry; ToJson writes the LoginResult keys.
 		[Fact]
 		public void Token()
 		{

@@ -67,7 +67,7 @@ namespace Tests
 			return z - Z(c);
 		}
 
-		// Job 24: START, then the run HUD; texts follow events; multiplier tilt; fame boost colours; tutorial slide-in
+		// START, then the run HUD; texts follow events; multiplier tilt; fame boost colours; tutorial slide-in
 		[Fact]
 		public void RunHud()
 		{
@@ -111,7 +111,7 @@ namespace Tests
 			Assert.True(Active("CurrencyPanel"));
 		}
 
-		// Job 25: pause screen with audio paused; resume counts down back to RUN; the back key pauses and resumes
+		// Pause screen with audio paused; resume counts down back to RUN; the back key pauses and resumes
 		[Fact]
 		public void PauseAndCountdown()
 		{
@@ -173,7 +173,7 @@ namespace Tests
 			Assert.Equal(1, pauses);
 		}
 
-		// Job 26: a powerup shows a bar in the next slot; the same type resets it; expired bars go and the rest repack; run end returns all
+		// A powerup shows a bar in the next slot; the same type resets it; expired bars go and the rest repack; run end returns all
 		[Fact]
 		public void PowerupBars()
 		{
@@ -228,7 +228,7 @@ namespace Tests
 			Assert.Single(Ui.inactiveBars);
 		}
 
-		// Job 27: a death opens the revive offer; revive with HARD; short of HARD the first covering pack goes to billing (unpaid: unlocked; paid: revived); revive by video; each at normal speed; the offer's countdown ends the run
+		// A death opens the revive offer; revive with HARD; short of HARD the first covering pack goes to billing (unpaid: unlocked; paid: revived); revive by video; each at normal speed; the offer's countdown ends the run
 		[Fact]
 		public void Revive()
 		{
@@ -273,7 +273,7 @@ namespace Tests
 			Assert.Contains("Title \"Run over\"", game.Print());
 		}
 
-		// Job 28: end screens by outcome and end idle; Try again restarts; Continue saves and goes to the map with a due interstitial; Back to menu quits
+		// End screens by outcome and end idle; Try again restarts; Continue saves and goes to the map with a due interstitial; Back to menu quits
 		[Fact]
 		public void RunEnd()
 		{
@@ -338,7 +338,7 @@ namespace Tests
 			inventory.SetItemInUse("BennyHipster");
 		}
 
-		// Job 29: the level's sound and music buttons flip the settings, their icons and the mute state
+		// The level's sound and music buttons flip the settings, their icons and the mute state
 		[Fact]
 		public void SoundAndMusic()
 		{
@@ -355,7 +355,7 @@ namespace Tests
 			Assert.True(Active("MusicOn") && Active("SoundOff") && !Active("SoundOn") && !Active("MusicOff"));
 		}
 
-		// Job 30: coins fill level 1's objective: stars at 10, 20 and 30 with the progress and segment texts; it stops at three
+		// Coins fill level 1's objective: stars at 10, 20 and 30 with the progress and segment texts; it stops at three
 		[Fact]
 		public void ObjectiveBar()
 		{
@@ -445,7 +445,7 @@ namespace Tests
 			Assert.Equal(30f, o.progress);
 		}
 
-		// Job 31: the triggered moving obstacle moves back along its lane; death, third star and end idle stop it; pickups bounce; disabling leaves the mover
+		// The triggered moving obstacle moves back along its lane; death, third star and end idle stop it; pickups bounce; disabling leaves the mover
 		[Fact]
 		public void MovingObstacleMoves()
 		{
@@ -491,7 +491,7 @@ namespace Tests
 			Assert.False(Active("MovingObstacle"));
 		}
 
-		// Job 32: the moving bouncer starts ahead by its offset; triggered it moves back along its lane; death, third star, end idle stop it; revive clears it
+		// The moving bouncer starts ahead by its offset; triggered it moves back along its lane; death, third star, end idle stop it; revive clears it
 		[Fact]
 		public void MovingBouncerMoves()
 		{
@@ -516,7 +516,7 @@ namespace Tests
 			Assert.False(Active("MovingBouncer"));
 		}
 
-		// Job 33: the timed obstacle's trigger sits speed x timeOffset earlier (not stacked); the player sets it off with no shift
+		// The timed obstacle's trigger sits speed x timeOffset earlier (not stacked); the player sets it off with no shift
 		[Fact]
 		public void TimedTrigger()
 		{
@@ -533,7 +533,7 @@ namespace Tests
 			Assert.Equal(new Vector3(2f, 0f, 60f), t.transform.position);
 		}
 
-		// Job 34: lane positions with a height path forwards and backwards, step, side step, ground level and height above it
+		// Lane positions with a height path forwards and backwards, step, side step, ground level and height above it
 		[Fact]
 		public void WaypointPositions()
 		{
@@ -593,7 +593,7 @@ namespace Tests
 			Assert.Equal(0.5f, width, 4);
 		}
 
-		// Job 35: signed in, friends' points to pass follow the score and move on as they are passed; then the run score; big pictures replace the placeholder
+		// Signed in, friends' points to pass follow the score and move on as they are passed; then the run score; big pictures replace the placeholder
 		[Fact]
 		public void FriendIndicator()
 		{

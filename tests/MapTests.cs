@@ -51,7 +51,7 @@ namespace Tests
 			return gui.SettingsPanel.transform.Find(consent).gameObject.activeSelf;
 		}
 
-		// Job 1: the map opens with icons, audio, badges, free video, version, consent and playlist as set.
+		// The map opens with icons, audio, badges, free video, version, consent and playlist as set.
 		[Fact]
 		public void Opens()
 		{
@@ -91,7 +91,7 @@ namespace Tests
 			Assert.True(gui.RedExclamation_Me.activeSelf);
 		}
 
-		// Job 2: the back key opens the exit prompt; back or No closes it, Yes quits.
+		// The back key opens the exit prompt; back or No closes it, Yes quits.
 		[Fact]
 		public void ExitPrompt()
 		{
@@ -110,7 +110,7 @@ namespace Tests
 			Assert.True(Application.quitRequested);
 		}
 
-		// Job 3: the settings panel opens and closes (back key or button); toggles flip settings, icons and mutes.
+		// The settings panel opens and closes (back key or button); toggles flip settings, icons and mutes.
 		[Fact]
 		public void Settings()
 		{
@@ -135,7 +135,7 @@ namespace Tests
 			Assert.True(gui.ExitGamePanel.activeSelf);
 		}
 
-		// Job 4: a watched free video credits HARD, shows the reward panel and is not offered again that day.
+		// A watched free video credits HARD, shows the reward panel and is not offered again that day.
 		[Fact]
 		public void FreeVideo()
 		{
@@ -158,7 +158,7 @@ namespace Tests
 			Assert.False(Gui.ButtonFreeVideo.activeSelf);
 		}
 
-		// Job 5: locked gate shows stars; 20 HARD unlocks it (short: shop); key panel unlocks after 0.35 s.
+		// Locked gate shows stars; 20 HARD unlocks it (short: shop); key panel unlocks after 0.35 s.
 		[Fact]
 		public void Gates()
 		{
@@ -196,7 +196,7 @@ namespace Tests
 			Assert.True(Game.Find<LevelNumberScipt>("Level2").isUnlocked);
 		}
 
-		// Job 6: review mode grants the listed currencies, characters and upgrades once, when the map opens.
+		// Review mode grants the listed currencies, characters and upgrades once, when the map opens.
 		[Fact]
 		public void ReviewMode()
 		{
@@ -212,7 +212,7 @@ namespace Tests
 			Assert.True(game.Get<PlayerStateModel>().GetState().isReviewRewardCollected);
 		}
 
-		// Job 7: the mystery box returns the one reward it granted, one of its own; the first-time variant also grants 5000 SOFT.
+		// The mystery box returns the one reward it granted, one of its own; the first-time variant also grants 5000 SOFT.
 		[Fact]
 		public void MysteryBox()
 		{
@@ -231,7 +231,7 @@ namespace Tests
 			Assert.Contains(rewards, r => r.EndsWith("=" + granted));
 		}
 
-		// Job 8: the map's open restores once, online and signed in, behind the contacting panel; offline nothing.
+		// The map's open restores once, online and signed in, behind the contacting panel; offline nothing.
 		[Fact]
 		public void RestorePurchases()
 		{
@@ -249,7 +249,7 @@ namespace Tests
 			Assert.Equal(2, game.Log.Split("Billing: RestorePurchases").Length);
 		}
 
-		// Job 9: credits scroll after 1 s, pause while dragged, stop at the top; URLs, privacy, friends, cheat; Me -> CharacterSelection.
+		// Credits scroll after 1 s, pause while dragged, stop at the top; URLs, privacy, friends, cheat; Me -> CharacterSelection.
 		[Fact]
 		public void Navigation()
 		{
@@ -294,7 +294,7 @@ namespace Tests
 			Assert.Contains("LogEvent shopEntered", game.Log);
 		}
 
-		// Job 10: MapLevelsManager reads level stars, gate interval, gate stars and level names from the models.
+		// MapLevelsManager reads level stars, gate interval, gate stars and level names from the models.
 		[Fact]
 		public void LevelsManager()
 		{
@@ -316,7 +316,7 @@ namespace Tests
 			Assert.Equal(-1, levels.levelIndex("2"));
 		}
 
-		// Job 11: with no character in use the map opens character selection; with one it stays.
+		// With no character in use the map opens character selection; with one it stays.
 		[Fact]
 		public void DefaultCharacter()
 		{
@@ -334,7 +334,7 @@ namespace Tests
 			Assert.NotNull(GameObject.Find("MapGuiControl"));
 		}
 
-		// Job 12: currency panels show comma-formatted balances; add buttons give +10 HARD and +5000 SOFT.
+		// Currency panels show comma-formatted balances; add buttons give +10 HARD and +5000 SOFT.
 		[Fact]
 		public void Wallet()
 		{
@@ -352,7 +352,7 @@ namespace Tests
 			Assert.Contains("CoinsAmount \"1,239,567\"", shown);
 		}
 
-		// Job 13: MapUIPopupControl enables map clicks on Awake, even when disabled before activation.
+		// MapUIPopupControl enables map clicks on Awake, even when disabled before activation.
 		[Fact]
 		public void PopupControl()
 		{
@@ -365,7 +365,7 @@ namespace Tests
 			Assert.False(popup.mapClicksDisabled);
 		}
 
-		// Job 14: each logo fades alpha smoothly 0 -> 0.25 -> 0 and up again, never leaving that range.
+		// Each logo fades alpha smoothly 0 -> 0.25 -> 0 and up again, never leaving that range.
 		[Fact]
 		public void ParallaxLogos()
 		{
