@@ -34,7 +34,7 @@ namespace TabTale.RunnerCore
 			{
 				return;
 			}
-			currentNode = (int)Mathf.Clamp(index, 0, translatedValues.Length - 1);
+			currentNode = Mathf.Clamp(index, 0, translatedValues.Length - 1);
 			_targetOffset = -currentNode * spacing - (slider != null ? slider.localPosition.x : 0f);
 		}
 
